@@ -1,0 +1,17 @@
+using Newtonsoft.Json;
+using Pegasus.Griffin.TO.TOS;
+using System.Collections.Generic;
+
+namespace Pegasus.Griffin
+{
+    /// <summary>
+    /// One page of fines, with the total page count.
+    /// </summary>
+    public class MultasResponse
+    {
+        [JsonProperty(PropertyName = "Fines")]
+        public List<Multa> Multas { get; set; }
+        [JsonProperty(PropertyName = "MaxPages")]
+        public int MaxPaginas { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using Newtonsoft.Json;
+using Pegasus.Griffin.DataBase.Repositorios;
+using Pegasus.Griffin.DataBase.Tablas;
+using Pegasus.Griffin.Modulos;
+using Pegasus.Griffin.TO.TOS;
+
+namespace Pegasus.Griffin
+{
+    /// <summary>
+    /// Country entry. Pais in the billing and profile data holds this Id.
+    /// </summary>
+    public class PaisResponse
+    {
+        [JsonProperty(PropertyName = "CountryId")]
+        public int Id { get; set; }
+        [JsonProperty(PropertyName = "Name")]
+        public string Nombre { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using Newtonsoft.Json;
+using Pegasus.Griffin.TO.TOS;
+using System.Collections.Generic;
+
+namespace Pegasus.Griffin
+{
+    /// <summary>
+    /// One page of parking meter movements, with the total page count.
+    /// </summary>
+    public class TransitosParquimetrosResponse
+    {
+        [JsonProperty(PropertyName = "Transits")]
+        public List<TransitoParquimetro> Transitos { get; set; }
+        [JsonProperty(PropertyName = "MaxPages")]
+        public int MaxPaginas { get; set; }
+    }
+}

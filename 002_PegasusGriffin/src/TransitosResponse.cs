@@ -1,0 +1,17 @@
+using Newtonsoft.Json;
+using Pegasus.Griffin.TO.TOS;
+using System.Collections.Generic;
+
+namespace Pegasus.Griffin
+{
+    /// <summary>
+    /// One page of car park movements, with the total page count.
+    /// </summary>
+    public class TransitosResponse
+    {
+        [JsonProperty(PropertyName = "Transits")]
+        public List<Transito> Transitos { get; set; }
+        [JsonProperty(PropertyName = "MaxPages")]
+        public int MaxPaginas { get; set; }
+    }
+}
