@@ -88,7 +88,7 @@ namespace Pegasus.Griffin.ParkingMeterRates.Services
                     } else {
                         // Minutes is passed as the paid total so far, so the tier ranges continue
                         // across slots and are not reset when a new slot starts.
-                        Importe += CalcularImporte(SelectedSlot, tiempotarifa, Minutes);
+                        Importe += CalcularImporte(SelectedSlot, Minutes + tiempotarifa, Minutes);
                         Minutes += tiempotarifa;
                         ceroMinutosPago = ceroMinutosPago.AddMinutes(tiempotarifa);
                         TotalMinutes += tiempotarifa;
@@ -165,7 +165,7 @@ namespace Pegasus.Griffin.ParkingMeterRates.Services
                     }
                     else
                     {
-                        Importe = Importe + CalcularImporte(SelectedSlot, tiempotarifa, Minutes);
+                        Importe = Importe + CalcularImporte(SelectedSlot, Minutes + tiempotarifa, Minutes);
                         Minutes = Minutes + tiempotarifa;
 
                         ceroMinutosPago = ceroMinutosPago.AddMinutes(tiempotarifa);
