@@ -1,0 +1,29 @@
+// Stands in for Xamarin.Essentials' Launcher, as the Android build does it (the served netstandard build throws).
+using System;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    /// <summary>
+    /// Opens a link in another app of the phone: the link goes to the device.
+    /// </summary>
+    public static class Launcher
+    {
+        /// <summary>
+        /// The device handles each opened link here (shows it, follows it).
+        /// </summary>
+        public static event Action<Uri> Opened;
+
+        /// <summary>
+        /// The last link opened; null before the first.
+        /// </summary>
+        public static Uri LastOpenedUri { get; private set; }
+
+        public static Task OpenAsync(Uri uri)
+        {
+            LastOpenedUri = uri;
+            Opened?.Invoke(uri);
+            return Task.CompletedTask;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Stands in for Xamarin.Forms.Maps' Position, Distance and MapSpan (the maps package is not served here).
+namespace Xamarin.Forms.Maps
+{
+    /// <summary>
+    /// A point on the Earth, in degrees.
+    /// </summary>
+    public struct Position
+    {
+        public Position(double latitude, double longitude)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+        }
+
+        public double Latitude { get; }
+
+        public double Longitude { get; }
+    }
+
+    public struct Distance
+    {
+        private Distance(double meters)
+        {
+            Meters = meters;
+        }
+
+        public double Meters { get; }
+
+        public double Kilometers => Meters / 1000;
+
+        public static Distance FromKilometers(double kilometers)
+        {
+            return new Distance(kilometers * 1000);
+        }
+    }
+
+    /// <summary>
+    /// A region of the map: a centre and the distance shown around it.
+    /// </summary>
+    public class MapSpan
+    {
+        private MapSpan(Position center, Distance radius)
+        {
+            Center = center;
+            Radius = radius;
+        }
+
+        public Position Center { get; }
+
+        public Distance Radius { get; }
+
+        public static MapSpan FromCenterAndRadius(Position center, Distance radius)
+        {
+            return new MapSpan(center, radius);
+        }
+    }
+}
