@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using System.Security.Cryptography;
-using Plugin.PushNotification.Core;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Pegasus.Griffin.Models;

@@ -2,7 +2,6 @@ using System;
 
 using Pegasus.ApiRequest;
 using Pegasus.ApiRequest.Errors;
-using Plugin.Geolocator.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 
 namespace Pegasus.Griffin.Controls

@@ -6,12 +6,10 @@ using Rg.Plugins.Popup.Animations;
 using Xamarin.Forms.Maps;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Json;
-using ZXing.Mobile;
 using ZXing;
 using SkiaSharp.Views;
 using SkiaSharp;
 using Pegasus.Common.Models;
-using Rg.Plugins.Popup.Extensions;
 using System.Net.Http;
 using System.Net.Http.Headers;
 

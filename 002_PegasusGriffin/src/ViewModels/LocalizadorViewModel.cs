@@ -1,5 +1,4 @@
 using Plugin.PushNotification;
-using Plugin.PushNotification.PushNotificationActions;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.RequestModels;
 using Pegasus.Griffin.Models.ResponseModels;

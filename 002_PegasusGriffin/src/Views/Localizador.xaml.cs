@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ZXing.Mobile;
 using ZXing;
 using Pegasus.Griffin.Recursos;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Extensions;
 using Plugin.PushNotification;
 using Pegasus.Griffin.ViewModels;
 using Pegasus.Griffin.Controls;
