@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using Pegasus.Griffin.TO.TOS;
 
 namespace Pegasus.Griffin
 {

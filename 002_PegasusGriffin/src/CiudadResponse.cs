@@ -1,8 +1,4 @@
 using Newtonsoft.Json;
-using Pegasus.Griffin.DataBase.Repositorios;
-using Pegasus.Griffin.DataBase.Tablas;
-using Pegasus.Griffin.Modulos;
-using Pegasus.Griffin.TO.TOS;
 
 
 namespace Pegasus.Griffin

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Pegasus.Griffin.TO.TOS;
 
 namespace Pegasus.Griffin
 {

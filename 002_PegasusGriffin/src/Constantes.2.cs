@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace Pegasus.Griffin
 {
-    public static class Constantes
+    public static partial class Constantes
     {
         #region CARACTERISTICAS
         /// <summary>

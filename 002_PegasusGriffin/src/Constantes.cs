@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using System.Security.Cryptography;
-using Plugin.PushNotification.Core;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Pegasus.Griffin.Models;
@@ -11,7 +10,7 @@ namespace Pegasus.Griffin
     #region |  CONSTANT  |
 
     // CONSTANTES
-    internal static partial class Constantes
+    public static partial class Constantes
     {
         // VERSIÓN DE SISTEMA
         internal const string VersionSystem = "V 5.7.1 - 2024/12/1 12:00";
@@ -27,11 +26,6 @@ namespace Pegasus.Griffin
         internal const string Honor = "Honor";
         internal const string iPhone = "iPhone";
         internal const string BuildIos = "iOS";
-
-        // ESCALA ICONOS
-        internal static double Size30 => 30;
-        internal static double Size40 => 40;
-        internal static double Size60 => 60;
     }
 
     #endregion

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Pegasus.Griffin.TO.TOS;
 using System.Collections.Generic;
 
 namespace Pegasus.Griffin

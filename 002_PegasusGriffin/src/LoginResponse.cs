@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Pegasus.Griffin.Modulos;
 using System;
 using Xamarin.Forms;
 

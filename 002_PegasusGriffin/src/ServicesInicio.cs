@@ -1,7 +1,5 @@
 using System;
 
-using Pegasus.ApiRequest;
-using Pegasus.ApiRequest.Errors;
 using Plugin.Geolocator.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;

@@ -8,7 +8,7 @@ namespace Pegasus.Griffin
     /// One-way binding converter that turns a bound string into upper case using the binding's
     /// culture.
     /// </summary>
-    public class StringMayusculasConverter : IValueConverter
+    public partial class StringMayusculasConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -3,7 +3,6 @@ using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
 using Pegasus.Griffin.ReglasValidacion;
-using Pegasus.Griffin.TO.TOS;
 using System;
 
 namespace Pegasus.Griffin

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Pegasus.Griffin.Recursos;
 using System;
 using Newtonsoft.Json.Linq;
-using Pegasus.Griffin.Converters;
 
 namespace Pegasus.Griffin.Models
 {

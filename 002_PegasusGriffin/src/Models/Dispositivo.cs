@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Pegasus.Griffin.Converters;
 
 using Xamarin.Forms;
 

@@ -1,6 +1,4 @@
-using Pegasus.ApiRequest.Models.Idiomas;
 using Pegasus.Griffin.Models;
-using Pegasus.Griffin.VariablesGlobales;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,9 +6,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
-using Pegasus.Griffin.Helpers;
 using Pegasus.Griffin.Views;
-using Pegasus.Griffin.ParkingMeterRates.Models;
+using Pegasus.Griffin.ParkingMeterRates.Dtos;
 using Pegasus.Griffin.ParkingMeterRates;
 
 namespace Pegasus.Griffin.ViewModels

@@ -1,6 +1,4 @@
-using Pegasus.Globals;
 using Pegasus.Griffin.Models.ResponseModels;
-using Pegasus.Griffin.Persistence;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Recursos;
 using System;
@@ -10,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using Pegasus.RequestsAPI;
 
 namespace Pegasus.Griffin.ViewModels
 {

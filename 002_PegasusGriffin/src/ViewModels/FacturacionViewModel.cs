@@ -1,9 +1,6 @@
-using Pegasus.Globals;
 using Pegasus.Griffin.Models.ResponseModels;
-using Pegasus.Griffin.Persistence;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Recursos;
-using Pegasus.RequestsAPI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,11 +1,8 @@
 using Plugin.PushNotification;
-using Plugin.PushNotification.PushNotificationActions;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
-using Pegasus.Griffin.Services;
 using Pegasus.Griffin.Views;
-using Pegasus.Griffin.Views.Pagos;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

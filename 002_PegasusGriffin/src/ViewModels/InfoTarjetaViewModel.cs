@@ -1,5 +1,4 @@
 using Pegasus.Griffin.Models.ResponseModels;
-using Pegasus.Griffin.Persistence;
 using Pegasus.Griffin.Models;
 using System;
 using System.Collections.Generic;

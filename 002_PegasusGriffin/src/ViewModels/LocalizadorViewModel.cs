@@ -1,10 +1,8 @@
 using Plugin.PushNotification;
-using Plugin.PushNotification.PushNotificationActions;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.RequestModels;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
-using Pegasus.Griffin.Services;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

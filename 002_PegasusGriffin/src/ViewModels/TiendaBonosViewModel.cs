@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.ResponseModels;
-using Pegasus.Griffin.Models.ApplicationData;
 
 namespace Pegasus.Griffin.ViewModels
 {

@@ -43,7 +43,7 @@ namespace Pegasus.Griffin.Views
                 // against the view model from the start.
                 BindingContext = ViewModel; InitializeComponent();
                 //Configuramos la cabecera
-                ViewModel.ConfigurarCabecera(Language.Historico_SubtituloFactura, Fonts.FileInvoice);
+                ViewModel.ConfigurarCabecera(Language.Historico_SubtituloFactura, Constantes.ICONO_FACTURA);
                 //Añadimos el binding del listado de compras
                 this.MovementsView.ItemsSource = ViewModel.Compras;
                 //Implementamos el evento de selección
@@ -128,7 +128,7 @@ namespace Pegasus.Griffin.Views
             // The header is reapplied every time the page appears, since another page may have
             // changed it.
             if (ViewModel != null)
-            ViewModel.ConfigurarCabecera(Language.Historico_SubtituloFactura, Fonts.FileInvoice);
+            ViewModel.ConfigurarCabecera(Language.Historico_SubtituloFactura, Constantes.ICONO_FACTURA);
         }
     }
 }

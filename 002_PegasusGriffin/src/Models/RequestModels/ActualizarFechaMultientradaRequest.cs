@@ -1,9 +1,7 @@
-using Pegasus.ApiRequest;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.ReglasValidacion;
 using Newtonsoft.Json;
 using System;
-using Pegasus.ApiRequest.ParkingsEntities;
 
 namespace Pegasus.Griffin.Models.RequestModels
 {

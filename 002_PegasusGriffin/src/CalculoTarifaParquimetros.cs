@@ -1,0 +1,97 @@
+using Pegasus.Griffin.ParkingMeterRates.Dtos;
+using Pegasus.Griffin.ParkingMeterRates.Services;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Pegasus.Griffin
+{
+    /// <summary>
+    /// Calcula hora de fin e importe de un parquímetro con ParkingMeterRatesServices, a partir de
+    /// la zona (TipoContrato) y los días especiales recibidos del servidor
+    /// </summary>
+    public class CalculoTarifaParquimetros
+    {
+        private readonly ParkingMeterRatesServices Servicio = new ParkingMeterRatesServices();
+        private readonly ParkingMeterContractDto Contrato;
+        private readonly List<DiasEspecialesDto> DiasEspeciales;
+
+        public CalculoTarifaParquimetros(TipoContrato tipoContrato, List<DiasEspeciales> diasEspeciales)
+        {
+            var validez = tipoContrato.ValidezContratos;
+            Contrato = new ParkingMeterContractDto
+            {
+                ContractId = tipoContrato.TipoId,
+                Name = tipoContrato.Nombre,
+                Description = tipoContrato.Descripcion,
+                Duration = tipoContrato.Duracion,
+                ContractTypeId = tipoContrato.TipoContratoId,
+                ContractsValidFroms = new List<ParkingMeterValidFromDto>
+                {
+                    new ParkingMeterValidFromDto
+                    {
+                        ContractId = tipoContrato.TipoId,
+                        ValidFrom = validez.FechaDesde,
+                        Amount = validez.Precio,
+                        SupplementAmount = validez.PrecioSuplemento,
+                        ParkingMeterMinStayMinutes = validez.MinimoTiempoAzul,
+                        ParkingMeterMaxStayMinutes = validez.MaximoTiempoAzul,
+                        ParkingMeterElapsedMinutes = validez.EntreEstanciasTiempoAzul,
+                        ContractWeekdays = validez.DiasSemana
+                    }
+                }
+            };
+            // Without special days (the request failed) every date keeps its own weekday.
+            DiasEspeciales = (diasEspeciales ?? new List<DiasEspeciales>()).Select(x => new DiasEspecialesDto
+            {
+                SpecialDateId = x.SpecialDateId,
+                CarParkGroupId = x.CarParkGroupId,
+                SpecialDate = x.SpecialDate,
+                Day = x.Day,
+                DayName = x.DayName
+            }).ToList();
+        }
+
+        /// <summary>
+        /// Minutos de pago contados desde ahora
+        /// </summary>
+        public RespuestaCalculo CalcularPorMinutos(int minutos)
+        {
+            return CalcularPorMinutos(minutos, DateTime.Now);
+        }
+
+        public RespuestaCalculo CalcularPorMinutos(int minutos, DateTime inicio)
+        {
+            return Respuesta(Servicio.CalculateWithMinutes(Contrato, inicio, minutos, DiasEspeciales));
+        }
+
+        /// <summary>
+        /// Estancia desde ahora hasta la fecha de fin
+        /// </summary>
+        public RespuestaCalculo CalcularPorFecha(DateTime fin)
+        {
+            return CalcularPorFecha(fin, DateTime.Now);
+        }
+
+        /// <summary>
+        /// Estancia desde inicio (ahora si es null) hasta la fecha de fin
+        /// </summary>
+        public RespuestaCalculo CalcularPorFecha(DateTime fin, DateTime? inicio)
+        {
+            return Respuesta(Servicio.CalculateWithEndTime(Contrato, inicio ?? DateTime.Now, fin, DiasEspeciales));
+        }
+
+        /// <summary>
+        /// Primer minuto cobrable a partir de la fecha
+        /// </summary>
+        public DateTime ObtenerFechaCobrable(DateTime fecha)
+        {
+            return Servicio.NextPayDate(Contrato, fecha, DiasEspeciales);
+        }
+
+        private static RespuestaCalculo Respuesta(ParkingMeterCalculationResponseDto calculo)
+        {
+            return new RespuestaCalculo { HoraFin = calculo.EndTime, Importe = calculo.Amount };
+        }
+    }
+}
