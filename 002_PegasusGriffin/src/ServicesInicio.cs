@@ -1,7 +1,5 @@
 using System;
 
-using Pegasus.ApiRequest;
-using Pegasus.ApiRequest.Errors;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.RequestModels;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
-using Pegasus.Griffin.Services;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
