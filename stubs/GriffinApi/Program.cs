@@ -219,6 +219,7 @@ foreach (var (path, edit) in new[] { ("ClientV2/CreateCardHpp", false), ("Client
             card ??= new Card { ClientId = c.ClientId, ClientsCardId = store.NewId() };
             (card.ClientsCardNumber, card.Expiration) = (number[^4..], exp);
             if (!store.Cards.Contains(card)) store.Cards.Add(card);
+            store.Plates.Where(p => p.ClientsCardId == card.ClientsCardId).ToList().ForEach(p => p.Tarjeta = card.ClientsCardNumber);
             return Page($"The card **** **** **** {card.ClientsCardNumber} has been saved. You can go back to the app.");
         }
     });
@@ -333,7 +334,7 @@ Api("POST", "InvoicesV2/Request", x =>
     var list = ids.Distinct().Select(id => store.Purchases.FirstOrDefault(p => p.ClientId == x.Client.ClientId && p.PurchaseId == id) ?? throw NotFound($"The purchase {id} does not exist.")).ToList();
     if (list.FirstOrDefault(p => !string.IsNullOrEmpty(p.InvoiceId)) is { } done) throw new ApiError(R.FIELD_INCORRECT, $"The purchase {done.PurchaseId} is already in invoice {done.InvoiceId}.");
     var inv = new Invoice { ClientId = x.Client.ClientId, InvoiceId = store.NewId(), BillingDate = DateTime.Now, TotalAmount = Math.Round(list.Sum(p => p.Amount), 2) };
-    inv.InvoiceNumber = $"{inv.BillingDate:yyyy}/{store.Invoices.Count + 1:D6}";
+    inv.InvoiceNumber = $"{inv.BillingDate:yyyy}/{inv.InvoiceId:D6}";
     list.ForEach(p => p.InvoiceId = inv.InvoiceNumber);
     store.Invoices.Add(inv);
     Console.WriteLine($"[e-mail to {x.Client.Email}] Invoice {inv.InvoiceNumber} for {x.Client.Billing.Name}: {list.Count} purchase(s), total {inv.TotalAmount:0.00}");
