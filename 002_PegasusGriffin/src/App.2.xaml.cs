@@ -4,9 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.PushNotification.Core;
 using Pegasus.Griffin.Models;
-using Pegasus.Griffin.ApiClient;
-using Pegasus.ApiClient;
-using Pegasus.Common;
 
 namespace Pegasus.Griffin
 {
@@ -14,19 +11,10 @@ namespace Pegasus.Griffin
     {
         #region |  CONFIGURAR  |
 
-        public EvteRen()
-        {
-            // Resources must exist before the start page is built, since its styles and fonts are
-            // looked up from this dictionary.
-            this.InitializeComponent();
-            IPkNotification.RequestSendingPermission();
-            NuevoMainPage();
-        }
-
         public void NuevoMainPage()
         {
             // Replaces the whole navigation stack, so any pages pushed earlier are discarded.
-            this.MainPage = new NavigationPage(new Views.PInicio()) { BarBackgroundColor = Color.FromHex(Constantes.COLOR_HEADER), BarTextColor = Color.White };
+            this.MainPage = new NavigationPage(new Views.Principal()) { BarBackgroundColor = Color.FromHex(Constantes.COLOR_HEADER), BarTextColor = Color.White };
         }
 
         internal static Color LthemeColor { get; set; }
@@ -184,7 +172,7 @@ namespace Pegasus.Griffin
             recursos.Add("MayusculasConverter", new StringMayusculasConverter());
 
             // PLANTILLAS
-            recursos.Add("ToolbarTemplate", new ControlTemplate(CargarToolbarTemplate));
+            recursos.Add("ToolbarTemplate", new ControlTemplate(LoadDataTemplate));
         }
 
         /// <summary>
@@ -207,20 +195,6 @@ namespace Pegasus.Griffin
         private static Setter Valor(BindableProperty propiedad, object valor)
         {
             return new Setter { Property = propiedad, Value = valor };
-        }
-
-        #endregion
-
-        #region |  COMPRAR  |
-
-        private DerePago _dByA_CompraAnulada, _dByA_PagoAceptado, _dByA_YaInspeccionado;
-        /// <summary>
-        /// Drops all three pending purchase results together so a new purchase starts without stale
-        /// ones.
-        /// </summary>
-        internal void ClearCompra()
-        {
-            _dByA_CompraAnulada = null; _dByA_PagoAceptado = null; _dByA_YaInspeccionado = null;
         }
 
         #endregion

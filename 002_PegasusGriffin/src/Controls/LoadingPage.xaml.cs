@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pegasus.Common;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
 

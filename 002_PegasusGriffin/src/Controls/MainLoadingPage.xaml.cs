@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
-using Pegasus.Common;
 using Rg.Plugins.Popup.Animations;
 using Xamarin.Forms.Maps;
 using System.Runtime.CompilerServices;
@@ -10,7 +9,6 @@ using ZXing.Mobile;
 using ZXing;
 using SkiaSharp.Views;
 using SkiaSharp;
-using Pegasus.Common.Models;
 using Rg.Plugins.Popup.Extensions;
 using System.Net.Http;
 using System.Net.Http.Headers;

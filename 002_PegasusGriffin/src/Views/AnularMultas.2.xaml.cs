@@ -1,8 +1,6 @@
 using Pegasus.Griffin;
 using Pegasus.Griffin.Controls;
 using Pegasus.Griffin.Models;
-using Pegasus.Griffin.Services;
-using Pegasus.Griffin.Services.Comunicaciones;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -90,7 +88,8 @@ namespace Pegasus.Griffin.Views
             {
                 RowHeight = Constantes.Height60,
                 BackgroundColor = (Color)Recurso("FormLista"),
-                SeparatorColor = Color.Transparent
+                SeparatorColor = Color.Transparent,
+                ItemTemplate = new DataTemplate(typeof(MultaCelda))
             };
             MultasView.SetBinding(VisualElement.HeightRequestProperty, new Binding("Height", source: grdLayout));
             grdLayout.Children.Add(MultasView);
@@ -188,7 +187,7 @@ namespace Pegasus.Griffin.Views
         {
             var estado = new Span
             {
-                FontFamily = (string)Recurso("TextFont"),
+                FontFamily = (string)(OnPlatform<string>)Recurso("TextFont"),
                 FontSize = Constantes.Size11,
                 FontAttributes = FontAttributes.Bold,
                 TextColor = (Color)Recurso(claveColorEstado)
@@ -198,14 +197,14 @@ namespace Pegasus.Griffin.Views
             var separador = new Span
             {
                 Text = ": ",
-                FontFamily = (string)Recurso("TextFont"),
+                FontFamily = (string)(OnPlatform<string>)Recurso("TextFont"),
                 FontSize = Constantes.Size11,
                 TextColor = (Color)Recurso("FormTexto2")
             };
 
             var explicacion = new Span
             {
-                FontFamily = (string)Recurso("TextFont"),
+                FontFamily = (string)(OnPlatform<string>)Recurso("TextFont"),
                 FontSize = Constantes.Size11,
                 TextColor = (Color)Recurso("FormTexto2")
             };

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Pegasus.Griffin.Controls;
-using Pegasus.Griffin.Models.ViewModels;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Recursos;
 using Rg.Plugins.Popup.Services;
@@ -9,7 +8,6 @@ using Pegasus.Griffin.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Pegasus.Griffin.Models.ResponseModels;
-using Pegasus.Griffin.Models.Exceptions;
 using Newtonsoft.Json.Linq;
 
 namespace Pegasus.Griffin.Views
@@ -17,7 +15,6 @@ namespace Pegasus.Griffin.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnularMultas : ToolbarPage
     {
-        AnularMultaViewModel ViewModel;
         /// <summary>
         /// Inicializar elementos con información, y registrar eventos
         /// </summary>

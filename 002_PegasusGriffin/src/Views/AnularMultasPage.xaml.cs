@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pegasus.Griffin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnularMultas : ToolbarPage
     {
         private readonly AnularMultaViewModel ViewModel = new AnularMultaViewModel();

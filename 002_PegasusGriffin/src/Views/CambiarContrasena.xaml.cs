@@ -1,5 +1,4 @@
 using Pegasus.Griffin.Controls;
-using Pegasus.Griffin.Helpers;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.ViewModels;
 using Rg.Plugins.Popup.Pages;

@@ -20,7 +20,7 @@ namespace Pegasus.Griffin.Views
 
         public async void InicializarFormulario()
         {
-            BaseResponse response = await ViewModel.InicializarDatos();
+            Models.ViewModelMessage response = await ViewModel.InicializarDatos();
 
             if (response.Success)
             {

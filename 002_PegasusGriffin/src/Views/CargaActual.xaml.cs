@@ -1,6 +1,5 @@
 using Pegasus.Griffin.Controls;
 using Pegasus.Griffin.Models;
-using Pegasus.Griffin.Models.ServiceModels.Request;
 using Pegasus.Griffin.Recursos;
 using Pegasus.Griffin.ViewModels;
 using System;

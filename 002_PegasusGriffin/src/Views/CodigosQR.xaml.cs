@@ -21,7 +21,7 @@ namespace Pegasus.Griffin.Views
             if (!result.Success)
             {
                 await DisplayAlert(Language.ERROR, result.Message, Language.Aceptar);
-                if (result.Code == ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                if (result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
                 {
                     // An expired login signs the user out before the page is left.
                     await CerrarSesion();

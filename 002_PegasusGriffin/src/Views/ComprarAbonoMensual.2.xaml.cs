@@ -1,8 +1,6 @@
 using System;
 using Pegasus.Griffin.Controls;
-using Pegasus.Griffin.Resources.Language;
 using Pegasus.Griffin.ViewModels;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -169,8 +167,7 @@ namespace Pegasus.Griffin.Views
                 SeparatorColor = Color.Transparent
             };
             PlatesView.SetBinding(VisualElement.IsVisibleProperty, "Suplementos");
-            var plantillaMatricula = new PlantillaMatricula { root = this };
-            PlatesView.ItemTemplate = new DataTemplate(plantillaMatricula.LoadDataTemplate);
+            PlatesView.ItemTemplate = new DataTemplate(CrearCeldaMatricula);
             Colocar(matriculas, PlatesView, 0, 0);
             Grid.SetRowSpan(PlatesView, 4);
 

@@ -54,7 +54,7 @@ namespace Pegasus.Griffin.Views
                 BindingContext = ViewModel;
                 InitializeComponent();
 
-                ViewModel.ConfigurarCabecera(ViewModel.ContratoActual.Nombre);
+                ViewModel.CambiarCabecera(ViewModel.ContratoActual.Nombre);
 
                 MatriculasPicker.ItemsSource = ViewModel.Matriculas;
                 MatriculasPicker.SelectedIndexChanged += OnPickerSelectedIndexChanged;
@@ -148,7 +148,7 @@ namespace Pegasus.Griffin.Views
         }
         private async void VerTerminos(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new MostrarFichero(archivo: "TextoAbonados", titulo: Language.TerminosAbonado_Titulo));
+            await Navigation.PushAsync(new MostrarFichero(nombreArchivo: "TextoAbonados", titulo: Language.TerminosAbonado_Titulo));
         }
 
         private async void VerAparcamientos(object sender, EventArgs e)
@@ -201,7 +201,7 @@ namespace Pegasus.Griffin.Views
             // The header is refreshed on every return to the page, for example after the terms
             // page closes.
             if(ViewModel != null)
-                ViewModel.ConfigurarCabecera(ViewModel.ContratoActual.Nombre);
+                ViewModel.CambiarCabecera(ViewModel.ContratoActual.Nombre);
         }
     }
 }

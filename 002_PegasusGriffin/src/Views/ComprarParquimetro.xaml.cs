@@ -13,7 +13,6 @@ using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
 using Pegasus.Griffin.ViewModels;
-using Pegasus.Griffin.Views.Mis_Datos;
 
 namespace Pegasus.Griffin.Views
 {

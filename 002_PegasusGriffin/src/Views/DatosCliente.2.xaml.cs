@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pegasus.Griffin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DatosCliente : ToolbarPage
     {
         FormRoundEntry IdEntry;
@@ -208,26 +207,6 @@ namespace Pegasus.Griffin.Views
             // hold a position in the combo's list.
             combo.SetBinding(FormComboBox.SelectedIndexProperty, ruta, BindingMode.TwoWay);
             return combo;
-        }
-
-        void CambiarBtnClicked(object sender, EventArgs e)
-        {
-            // The "as" cast gives null for any other BindingContext, and the next line would then
-            // throw; the three handlers rely on the page being bound to a MainViewModel.
-            MainViewModel mViewModel = BindingContext as MainViewModel;
-            mViewModel.CambiarPasswordCommand.Execute(null);
-        }
-
-        void GuardarBtnClicked(object sender, EventArgs e)
-        {
-            MainViewModel mViewModel = BindingContext as MainViewModel;
-            mViewModel.GuardarClienteCommand.Execute(null);
-        }
-
-        void MostrarTerminos(object sender, EventArgs e)
-        {
-            MainViewModel mViewModel = BindingContext as MainViewModel;
-            mViewModel.MostrarTerminosCommand.Execute(null);
         }
     }
 }

@@ -44,7 +44,7 @@ namespace Pegasus.Griffin.Views
                 await DisplayAlert(Language.ERROR, result.Message, Language.Aceptar);
                 // An incorrect token ends the session before the page closes, so the user is not
                 // left on a screen with an expired login.
-                if (result.Code == ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                if (result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
                 {
                     await CerrarSesion();
                 }
@@ -152,7 +152,7 @@ namespace Pegasus.Griffin.Views
             if (!result.Success)
             {
                 await DisplayAlert(Language.ERROR, result.Message, Language.Aceptar);
-                if (result.Code == ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                if (result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
                 {
                     await CerrarSesion();
                 }

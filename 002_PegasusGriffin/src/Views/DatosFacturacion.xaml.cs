@@ -1,7 +1,6 @@
 using System;
 using Pegasus.Griffin.Controls;
 using Pegasus.Griffin.Models;
-using Pegasus.Griffin.Models.Request;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
 using Pegasus.Griffin.ViewModels;

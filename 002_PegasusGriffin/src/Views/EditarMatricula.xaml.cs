@@ -8,7 +8,6 @@ using Pegasus.Griffin.Models.Entidades;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Pegasus.Griffin.Models.ResponseModels;
-using Pegasus.Griffin.Utilidades;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -36,7 +36,7 @@ namespace Pegasus.Griffin.Views
 
                 // Only an invalid token ends the session; any other failure just shows the message
                 // and leaves the page.
-                if (Result.Code == ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                if (Result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
                 {
                     await CerrarSesion();
                 }

@@ -1,8 +1,6 @@
 using Newtonsoft.Json.Linq;
 using Pegasus.Griffin.Models;
-using Pegasus.Griffin.Models.ApiResponseModels;
 using Pegasus.Griffin.Models.ResponseModels;
-using Pegasus.Griffin.Models.WebRequestModels;
 using Pegasus.Griffin.Recursos;
 using Pegasus.Griffin.ViewModels;
 using System;
@@ -11,8 +9,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Pegasus.Griffin.Controls;
 using Rg.Plugins.Popup.Services;
-using Pegasus.ApiRequest.Response;
-using Pegasus.Griffin.Models.SwitchModels;
 
 namespace Pegasus.Griffin.Views
 {

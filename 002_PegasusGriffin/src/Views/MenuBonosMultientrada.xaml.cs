@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Pegasus.Griffin.Controls;
-using Pegasus.Griffin.Models.ViewModelModels;
 using Pegasus.Griffin.ViewModels;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Recursos;
@@ -34,7 +33,7 @@ namespace Pegasus.Griffin.Views
             if (!result.Success)
             {
                 await DisplayAlert(Language.ERROR, result.Message, Language.Aceptar);
-                if (result.Code == ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                if (result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
                 {
                     await CerrarSesion();
                 }

@@ -1,5 +1,3 @@
-using Pegasus.Griffin.Resources.Themed;
-using Pegasus.Griffin.Services;
 using System;
 using Pegasus.Griffin.ViewModels;
 using Rg.Plugins.Popup.Services;

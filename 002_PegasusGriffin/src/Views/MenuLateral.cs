@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Pegasus.Griffin.ViewModels;
 using Pegasus.Griffin.Recursos;
-using Pegasus.ApiRequest;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Services;

@@ -11,6 +11,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Application = Xamarin.Forms.Application;
 
 namespace Pegasus.Griffin.Views
 {
@@ -99,7 +100,7 @@ namespace Pegasus.Griffin.Views
             // and discount.
             var acc = new Grid
             {
-                BackgroundColor = (Color)Application.Current.Resources[nameof(Constantes.MenuBoton2)],
+                BackgroundColor = (Color)Application.Current.Resources["MenuBoton2"],
                 Margin = Constantes.M_xy_0_5,
                 Padding = Constantes.M_xy_5_0,
                 VerticalOptions = LayoutOptions.Start,
@@ -134,7 +135,7 @@ namespace Pegasus.Griffin.Views
             Label icon = new Label
             {
                 Text = "\uf5de",
-                Style = (Style)Application.Current.Resources[nameof(Constantes.MenuIconStyle)],
+                Style = (Style)Application.Current.Resources["MenuIconStyle"],
                 FontSize = Constantes.Size30,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
@@ -145,7 +146,7 @@ namespace Pegasus.Griffin.Views
             Label headLabel = new Label
             {
                 Text = "\uf09d",
-                Style = (Style)Application.Current.Resources[nameof(Constantes.MenuIconStyle)],
+                Style = (Style)Application.Current.Resources["MenuIconStyle"],
                 FontSize = Constantes.Size14,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
@@ -155,7 +156,7 @@ namespace Pegasus.Griffin.Views
             Label plateNumberLabel = new Label
             {
                 Text = matricula.NumeroMatricula,
-                Style = (Style)Application.Current.Resources[nameof(Constantes.MenuLabelStyle)],
+                Style = (Style)Application.Current.Resources["MenuLabelStyle"],
                 FontSize = Constantes.Size14,
                 Margin = Constantes.M_all_10_5_0_0,
             };
@@ -163,7 +164,7 @@ namespace Pegasus.Griffin.Views
             Label cardNoLabel = new Label
             {
                 Text = matricula.NumeroTarjeta,
-                Style = (Style)Application.Current.Resources[nameof(Constantes.MenuLabelStyle)],
+                Style = (Style)Application.Current.Resources["MenuLabelStyle"],
                 TextColor = Color.White,
                 FontSize = Constantes.Size14
             };
@@ -171,7 +172,7 @@ namespace Pegasus.Griffin.Views
             Label discountLabel = new Label
             {
                 Text =  matricula.NombreDescuentoFormato,
-                Style = (Style)Application.Current.Resources[nameof(Constantes.MenuLabelStyle)],
+                Style = (Style)Application.Current.Resources["MenuLabelStyle"],
                 FontSize = Constantes.Size14,
                 Margin = Constantes.M_all_10_5_0_0,
             };
@@ -184,7 +185,7 @@ namespace Pegasus.Griffin.Views
             IndexLabel del1 = new IndexLabel
             {
                 Text = "\uf303",
-                Style = (Style)Application.Current.Resources[nameof(Constantes.MenuIconStyle)],
+                Style = (Style)Application.Current.Resources["MenuIconStyle"],
                 IndexId = matricula.Id,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.End,
@@ -246,7 +247,7 @@ namespace Pegasus.Griffin.Views
                 Label labelType = new Label
                 {
                     Text = Language.Matricula_Entidad_Asociada,
-                    Style = (Style)Application.Current.Resources[nameof(Constantes.MenuLabelStyle)],
+                    Style = (Style)Application.Current.Resources["MenuLabelStyle"],
                     FontSize = Constantes.Size14,
                     FontAttributes=FontAttributes.Bold,
                     Margin=Constantes.M_all_0_0_0_0,
@@ -284,7 +285,7 @@ namespace Pegasus.Griffin.Views
 
             StackLayout watchLayout = new StackLayout
             {
-                BackgroundColor = (Color)Application.Current.Resources[nameof(Constantes.MenuFondo)],
+                BackgroundColor = (Color)Application.Current.Resources["MenuFondo"],
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Margin = Constantes.M_all_5_0_5min_0
             };
@@ -292,7 +293,7 @@ namespace Pegasus.Griffin.Views
             IndexLabel iconDelete = new IndexLabel
             {
                 Text = "\uf2ed",
-                Style = (Style)Application.Current.Resources[nameof(Constantes.MenuIconStyle)],
+                Style = (Style)Application.Current.Resources["MenuIconStyle"],
                 IndexId = matricula.Id,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,

@@ -1,4 +1,5 @@
 using Pegasus.Griffin.Recursos;
+using Pegasus.Griffin.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -7,5 +8,6 @@ namespace Pegasus.Griffin.Views
 {
     public partial class MenuMiCuenta : ToolbarPage
     {
+        private MenuMiCuentaViewModel ViewModel = new MenuMiCuentaViewModel();
     }
 }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Pegasus.Griffin.Recursos;
-using Pegasus.Griffin.Containers;
 using Rg.Plugins.Popup.Services;
 using Pegasus.Griffin.Controls;
 using Pegasus.Griffin.ViewModels;

@@ -1,7 +1,6 @@
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
-using Pegasus.Griffin.Util;
 using Pegasus.Griffin.ViewModels;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

@@ -20,7 +20,7 @@ namespace Pegasus.Griffin.Views
 		private bool tarjeta, facturacion;
 		private bool initialized;
 
-		private MenuPrincipalViewModel ViewModel;
+		private MenuPrincipalViewModel ViewModel = new MenuPrincipalViewModel();
 
 		protected override async void InicializarFormulario()
 		{

@@ -6,7 +6,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Pegasus.Griffin.Controls;
 using Pegasus.Griffin.Models;
-using Pegasus.Griffin.Services;
 using Rg.Plugins.Popup.Extensions;
 using Pegasus.Griffin.Recursos;
 using Pegasus.Griffin.ViewModels;

@@ -46,7 +46,7 @@ namespace Pegasus.Griffin.Views
             {
                 await DisplayAlert(Recursos.Language.ERROR, result.Message, Recursos.Language.Aceptar);
 
-                if (result.Code == ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                if (result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
                 {
                     await CerrarSesion();
                 }
@@ -181,7 +181,7 @@ namespace Pegasus.Griffin.Views
             {
                 await DisplayAlert(Recursos.Language.ERROR, result.Message, Recursos.Language.Aceptar);
 
-                if (result.Code == ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                if (result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
                 {
                     await CerrarSesion();
                 }

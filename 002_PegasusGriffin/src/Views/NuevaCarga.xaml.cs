@@ -9,7 +9,6 @@ using Pegasus.Griffin.Models.ResponseModels;
 using Plugin.PushNotification;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Recursos;
-using static Pegasus.Griffin.App;
 using ZXing.Net.Mobile.Forms;
 using Xamarin.Essentials;
 

@@ -1,20 +1,24 @@
-using Pegasus.ApiRequest;
 using Pegasus.Griffin.Controls;
-using Pegasus.Griffin.Modelo.API;
 using Pegasus.Griffin.ViewModels;
-using PortableRest;
-using Pegasus.Griffin.Modelo.Proyecto;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 
 namespace Pegasus.Griffin.Views
 {
 	public partial class Registro : ToolbarPage
 	{
-		public Registro()
-		{
-			InitializeComponent();
-		}
+		FormRoundEntry NombreEntry;
+		FormRoundEntry ApellidoEntry;
+		FormRoundEntry NIFEntry;
+		FormRoundEntry TelefonoEntry;
+		FormRoundEntry MailEntry;
+		FormRoundEntry MailConfEntry;
+		FormRoundEntry ContrasenaEntry;
+		FormRoundEntry ContrasenaConfEntry;
+		FormComboBox PaisPicker;
+		FormComboBox ProvinciaPicker;
+		FormComboBox PuebloPicker;
+		FormRoundEntry CPEntry;
+		RoundButton GuardarBtn;
 
 		private void InitializeComponent()
 		{

@@ -1,13 +1,9 @@
-using Pegasus.Griffin.ApiRequest.PaisesProvinciasPueblos.Models;
-using Pegasus.Griffin.ApiRequest.TipoDocIdentificacions;
 using Pegasus.Griffin.ViewModels;
-using Pegasus.Math;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Pegasus.Griffin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Registro : ToolbarPage
     {
         /// <summary>

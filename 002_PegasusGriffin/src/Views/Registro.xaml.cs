@@ -13,8 +13,6 @@ namespace Pegasus.Griffin.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Registro : ToolbarPage
     {
-        RegistroViewModel ViewModel;
-
         /// <summary>
         /// Loading popup is pushed first and popped at the end on both paths, so every branch must
         /// fall through to the final PopAsync rather than return early.
