@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.PushNotification.Core;
 using Pegasus.Griffin.Models;
 
 namespace Pegasus.Griffin

@@ -26,6 +26,9 @@ namespace Pegasus.Griffin
         internal const string Honor = "Honor";
         internal const string iPhone = "iPhone";
         internal const string BuildIos = "iOS";
+
+        // COLOR DE CABECERA (MenuFondo)
+        internal const string COLOR_HEADER = "#003770";
     }
 
     #endregion
