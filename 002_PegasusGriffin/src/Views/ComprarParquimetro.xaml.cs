@@ -6,7 +6,6 @@ using Pegasus.Griffin.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using System.ComponentModel;
 using Rg.Plugins.Popup.Pages;
 using Pegasus.Griffin.Controls;
 using Pegasus.Griffin.Models;
