@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
-using Pegasus.Common;
 using Rg.Plugins.Popup.Animations;
 using Xamarin.Forms.Maps;
 using System.Runtime.CompilerServices;
@@ -9,7 +8,6 @@ using System.Runtime.Serialization.Json;
 using ZXing;
 using SkiaSharp.Views;
 using SkiaSharp;
-using Pegasus.Common.Models;
 using System.Net.Http;
 using System.Net.Http.Headers;
 

@@ -6,14 +6,12 @@ using Pegasus.Griffin.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using System.ComponentModel;
 using Rg.Plugins.Popup.Pages;
 using Pegasus.Griffin.Controls;
 using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
 using Pegasus.Griffin.ViewModels;
-using Pegasus.Griffin.Views.Mis_Datos;
 
 namespace Pegasus.Griffin.Views
 {
