@@ -1,17 +1,13 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
-using Pegasus.Common;
 using Rg.Plugins.Popup.Animations;
 using Xamarin.Forms.Maps;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Json;
-using ZXing.Mobile;
 using ZXing;
 using SkiaSharp.Views;
 using SkiaSharp;
-using Pegasus.Common.Models;
-using Rg.Plugins.Popup.Extensions;
 using System.Net.Http;
 using System.Net.Http.Headers;
 
