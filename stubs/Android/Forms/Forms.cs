@@ -48,6 +48,7 @@ namespace Xamarin.Forms
         {
             readonly Activity activity;
             readonly Looper looper;
+            readonly HashSet<Timer> timers = new HashSet<Timer>();   // a Timer nobody holds may be collected
 
             public AndroidPlatformServices(Activity activity, Looper looper)
             {
@@ -69,10 +70,17 @@ namespace Xamarin.Forms
                 timer = new Timer(_ => looper.Post(() =>
                 {
                     if (callback())
+                    {
                         timer.Change(interval, Timeout.InfiniteTimeSpan);
-                    else
-                        timer.Dispose();
-                }), null, interval, Timeout.InfiniteTimeSpan);
+                        return;
+                    }
+                    lock (timers)
+                        timers.Remove(timer);
+                    timer.Dispose();
+                }), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+                lock (timers)
+                    timers.Add(timer);
+                timer.Change(interval, Timeout.InfiniteTimeSpan);
             }
 
             /// <summary>Every loaded assembly, with Xamarin.Forms.Xaml, the activity's assembly and

@@ -1,0 +1,326 @@
+// Stands in for the phone's screen: what the person sees of the page on top (popup > modal >
+// navigation page), as lines of text, and the elements on it that the person can name in a command.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+using Xamarin.Forms.Platform.Android;
+using ZXing.Net.Mobile.Forms;
+
+namespace Movil
+{
+    /// <summary>One thing on the screen: what it is, its name (x:Name or field), its text, and for
+    /// a list row the list and the row number (from 1).</summary>
+    public sealed class Elemento
+    {
+        public object Objeto { get; set; }
+        public string Tipo { get; set; }
+        public string Nombre { get; set; }
+        public string Texto { get; set; }
+        public View Lista { get; set; }
+        public int Fila { get; set; }
+        public object Item { get; set; }
+        public Cell Celda { get; set; }
+        public bool Tocable { get; set; }
+    }
+
+    /// <summary>A picture of the screen taken on the UI thread.</summary>
+    public sealed class Pantalla
+    {
+        public Page Pagina { get; private set; }
+        public List<Elemento> Elementos { get; } = new List<Elemento>();
+        public IReadOnlyList<object> Dialogos { get; private set; }
+        readonly StringBuilder texto = new StringBuilder();
+        readonly Dictionary<object, string> nombres = new Dictionary<object, string>(ReferenceEqualityComparer.Instance);
+
+        public override string ToString() => texto.ToString();
+
+        /// <summary>The page the person sees on top: the last popup, else the top modal page, else
+        /// the current page of the main page.</summary>
+        public static Page PaginaArriba(Platform plataforma) =>
+            (Page)PopupNavigation.Instance.PopupStack.LastOrDefault() ?? plataforma.VisiblePage;
+
+        public static Pantalla Tomar(Platform plataforma)
+        {
+            var p = new Pantalla { Pagina = PaginaArriba(plataforma), Dialogos = plataforma.Dialogs.ToList() };
+            p.Dibujar();
+            return p;
+        }
+
+        void Dibujar()
+        {
+            if (Pagina == null)
+            {
+                texto.AppendLine("== (no page) ==");
+            }
+            else
+            {
+                Nombrar(Pagina);
+                var clase = Pagina is PopupPage ? "popup" : Pagina.Navigation.ModalStack.Contains(Pagina) ? "modal" : "page";
+                var titulo = string.IsNullOrEmpty(Pagina.Title) ? "" : ": " + Pagina.Title;
+                texto.AppendLine($"== {clase} {Pagina.GetType().Name}{titulo} ==");
+                foreach (var item in Pagina.ToolbarItems)
+                    Anotar(item, "toolbar", Nombre(item), item.Text, $"[{item.Text}]", null, 0, true);
+                Recorrer(Pagina, null, 0, false);
+            }
+            foreach (var dialogo in Dialogos)
+                texto.AppendLine(DescribirDialogo(dialogo));
+        }
+
+        public static string DescribirDialogo(object dialogo)
+        {
+            switch (dialogo)
+            {
+                case Xamarin.Forms.Internals.AlertArguments a:
+                    return $"alert  \"{a.Title}\" \"{a.Message}\" " + string.Join(" ", new[] { a.Accept, a.Cancel }.Where(b => b != null).Select(b => $"[{b}]"));
+                case Xamarin.Forms.Internals.ActionSheetArguments h:
+                    return $"sheet  \"{h.Title}\" " + string.Join(" ", (h.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { h.Destruction, h.Cancel }).Where(b => b != null).Select(b => $"[{b}]"));
+                case Xamarin.Forms.Internals.PromptArguments q:
+                    return $"prompt \"{q.Title}\" \"{q.Message}\" (answer with the text, or [{q.Cancel}])";
+                default:
+                    return dialogo.ToString();
+            }
+        }
+
+        /// <summary>Names the fields (x:Name or fields of pages built in code) of the element's
+        /// class and its bases declared outside Xamarin.Forms.</summary>
+        void Nombrar(object objeto)
+        {
+            for (var tipo = objeto.GetType(); tipo != null && !tipo.Assembly.GetName().Name.StartsWith("Xamarin.Forms.Core"); tipo = tipo.BaseType)
+            {
+                foreach (var campo in tipo.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!typeof(Element).IsAssignableFrom(campo.FieldType) && !typeof(Cell).IsAssignableFrom(campo.FieldType))
+                        continue;
+                    if (campo.GetValue(objeto) is object valor && !nombres.ContainsKey(valor) && !campo.Name.Contains('<'))
+                        nombres[valor] = campo.Name;
+                }
+            }
+        }
+
+        string Nombre(object objeto)
+        {
+            if (nombres.TryGetValue(objeto, out var nombre))
+                return nombre;
+            return objeto is Element e && !string.IsNullOrEmpty(e.StyleId) && e.StyleId != e.GetType().FullName ? e.StyleId : null;
+        }
+
+        void Recorrer(Element elemento, View lista, int fila, bool tocable)
+        {
+            if (elemento is VisualElement visual && !visual.IsVisible)
+                return;
+            if (elemento != Pagina && elemento.GetType().Assembly != typeof(View).Assembly && elemento is not Page)
+                Nombrar(elemento);
+            tocable = tocable || (elemento is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+            var nombre = Nombre(elemento);
+            var apagado = elemento is VisualElement ve && !ve.IsEnabled ? " (disabled)" : "";
+            var n = nombre == null ? "" : nombre + " ";
+            switch (elemento)
+            {
+                case Label label:
+                    var textoLabel = label.FormattedText?.ToString() ?? label.Text;
+                    tocable = tocable || (label.FormattedText?.Spans.Any(s => s.GestureRecognizers.Count > 0) ?? false);
+                    if (!string.IsNullOrWhiteSpace(textoLabel))
+                        Anotar(label, tocable ? "link" : "label", nombre, textoLabel, $"\"{Linea(textoLabel)}\"", lista, fila, tocable);
+                    return;
+                case Button boton:
+                    Anotar(boton, "button", nombre, boton.Text, $"{n}[{boton.Text}]{apagado}", lista, fila, true);
+                    return;
+                case ImageButton imagen:
+                    Anotar(imagen, "button", nombre, nombre, $"[{nombre ?? "image"}]{apagado}", lista, fila, true);
+                    return;
+                case Entry entrada:
+                    Anotar(entrada, "entry", nombre, entrada.Placeholder, $"{n}\"{entrada.Placeholder}\" = {Escrito(entrada.Text, entrada.IsPassword)}{apagado}", lista, fila, false);
+                    return;
+                case Editor editor:
+                    Anotar(editor, "entry", nombre, editor.Placeholder, $"{n}\"{editor.Placeholder}\" = {Escrito(editor.Text, false)}{apagado}", lista, fila, false);
+                    return;
+                case SearchBar busqueda:
+                    Anotar(busqueda, "entry", nombre, busqueda.Placeholder, $"{n}\"{busqueda.Placeholder}\" = {Escrito(busqueda.Text, false)}{apagado}", lista, fila, false);
+                    return;
+                case Picker picker:
+                    var elegido = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "-";
+                    var opciones = picker.Items.Count == 0 ? "" : " (" + string.Join(" | ", picker.Items.Take(12)) + (picker.Items.Count > 12 ? " | ..." : "") + ")";
+                    Anotar(picker, "picker", nombre, picker.Title, $"{n}\"{picker.Title}\" = {elegido}{opciones}{apagado}", lista, fila, false);
+                    return;
+                case DatePicker fecha:
+                    Anotar(fecha, "date", nombre, nombre, $"{n}= {fecha.Date:yyyy-MM-dd}{apagado}", lista, fila, false);
+                    return;
+                case TimePicker hora:
+                    Anotar(hora, "time", nombre, nombre, $"{n}= {hora.Time:hh\\:mm}{apagado}", lista, fila, false);
+                    return;
+                case Switch interruptor:
+                    Anotar(interruptor, "switch", nombre, nombre, $"{n}= {(interruptor.IsToggled ? "on" : "off")}{apagado}", lista, fila, true);
+                    return;
+                case CheckBox casilla:
+                    Anotar(casilla, "check", nombre, nombre, $"{n}= {(casilla.IsChecked ? "[x]" : "[ ]")}{apagado}", lista, fila, true);
+                    return;
+                case ActivityIndicator indicador:
+                    if (indicador.IsRunning)
+                        Anotar(indicador, "busy", nombre, null, "(working)", lista, fila, false);
+                    return;
+                case WebView web:
+                    var fuente = web.Source is UrlWebViewSource url ? url.Url : web.Source is HtmlWebViewSource html ? "(html) " + Linea(html.Html) : "";
+                    Anotar(web, "web", nombre, fuente, $"{n}{fuente}", lista, fila, false);
+                    return;
+                case ZXingScannerView camara:
+                    Anotar(camara, "camera", nombre, nombre, $"{n}{(camara.IsScanning ? "scanning (use: scan TEXT)" : "not scanning")}", lista, fila, false);
+                    return;
+                case ZXingBarcodeImageView qr:
+                    Anotar(qr, "qr", nombre, qr.BarcodeValue, $"{n}{qr.BarcodeValue}", lista, fila, false);
+                    return;
+                case Map mapa:
+                    Anotar(mapa, "map", nombre, nombre, $"{n}{mapa.Pins.Count} pins", lista, fila, false);
+                    foreach (var pin in mapa.Pins)
+                        Anotar(pin, "pin", Nombre(pin), pin.Label, $"\"{pin.Label}\" ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})", lista, fila, true);
+                    return;
+                case ListView listView:
+                    Filas(listView, nombre);
+                    return;
+                case CollectionView coleccion:
+                    Filas(coleccion, nombre);
+                    return;
+            }
+            foreach (var hijo in ((IElementController)elemento).LogicalChildren.ToList())
+                Recorrer(hijo, lista, fila, tocable);
+        }
+
+        /// <summary>A list's rows as the platform builds them: one cell (ListView) or view
+        /// (CollectionView) from the item template for each item, with the item as binding context.</summary>
+        void Filas(View vista, string nombre)
+        {
+            var items = Items(vista);
+            Anotar(vista, "list", nombre, nombre, $"{(nombre == null ? "" : nombre + " ")}({items.Count} rows)", null, 0, false);
+            for (int i = 0; i < items.Count; i++)
+            {
+                var inicio = Elementos.Count;
+                var celda = Celda(vista, i, items[i], out var contenido);
+                var fila = new Elemento { Objeto = items[i], Tipo = "row", Lista = vista, Fila = i + 1, Item = items[i], Celda = celda, Tocable = true };
+                Elementos.Add(fila);
+                if (celda is TextCell textCell)
+                {
+                    fila.Texto = string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t)));
+                }
+                else if (contenido != null)
+                {
+                    var antes = texto.Length;
+                    Recorrer(contenido, vista, i + 1, false);
+                    var dentro = Elementos.Skip(inicio + 1).Where(e => e.Texto != null && e.Tipo != "row").ToList();
+                    fila.Texto = string.Join(" | ", dentro.Select(e => e.Tipo == "button" ? $"[{e.Texto}]" : Linea(e.Texto)));
+                    texto.Length = antes;
+                }
+                if (string.IsNullOrEmpty(fila.Texto))
+                    fila.Texto = items[i]?.ToString();
+                texto.AppendLine($"  {i + 1}. {fila.Texto}");
+            }
+        }
+
+        static List<object> Items(View vista)
+        {
+            var fuente = vista is ListView lv ? lv.ItemsSource : ((ItemsView)vista).ItemsSource;
+            var items = new List<object>();
+            if (fuente == null)
+                return items;
+            bool grupos = vista is ListView l && l.IsGroupingEnabled || vista is GroupableItemsView g && g.IsGrouped;
+            foreach (var item in fuente)
+            {
+                if (grupos && item is IEnumerable grupo && item is not string)
+                    items.AddRange(grupo.Cast<object>());
+                else
+                    items.Add(item);
+            }
+            return items;
+        }
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, View> vistasColeccion = new System.Runtime.CompilerServices.ConditionalWeakTable<object, View>();
+
+        /// <summary>The cell of row i: for a ListView the one its TemplatedItems keeps (the platform's
+        /// own), for a CollectionView a view made once per item from the template.</summary>
+        static Cell Celda(View vista, int i, object item, out Element contenido)
+        {
+            if (vista is ListView lv)
+            {
+                Cell celda;
+                if (lv.IsGroupingEnabled)
+                {
+                    var (g, j) = GrupoEIndice(lv, i);
+                    celda = ((ITemplatedItemsList<Cell>)lv.TemplatedItems).GetGroup(g)[j];
+                }
+                else
+                {
+                    celda = lv.TemplatedItems[i];
+                }
+                contenido = (celda as ViewCell)?.View;
+                return celda;
+            }
+            var coleccion = (ItemsView)vista;
+            contenido = vistasColeccion.GetValue(item, it =>
+            {
+                var plantilla = coleccion.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(it, coleccion) : coleccion.ItemTemplate;
+                var v = plantilla?.CreateContent() as View ?? new Label { Text = it?.ToString() };
+                v.BindingContext = it;
+                v.Parent = coleccion;
+                return v;
+            });
+            return null;
+        }
+
+        public static (int grupo, int indice) GrupoEIndice(ListView lv, int i)
+        {
+            int g = 0;
+            foreach (var grupo in lv.ItemsSource)
+            {
+                var n = ((IEnumerable)grupo).Cast<object>().Count();
+                if (i < n)
+                    return (g, i);
+                i -= n;
+                g++;
+            }
+            throw new ArgumentOutOfRangeException(nameof(i));
+        }
+
+        void Anotar(object objeto, string tipo, string nombre, string textoVisible, string linea, View lista, int fila, bool tocable)
+        {
+            Elementos.Add(new Elemento { Objeto = objeto, Tipo = tipo, Nombre = nombre, Texto = textoVisible, Lista = lista, Fila = fila, Tocable = tocable });
+            texto.AppendLine($"{tipo,-7}{linea}");
+        }
+
+        static string Escrito(string valor, bool secreto) =>
+            string.IsNullOrEmpty(valor) ? "\"\"" : secreto ? new string('*', valor.Length) : $"\"{valor}\"";
+
+        static string Linea(string s) => s?.Replace("\r", "").Replace("\n", " / ");
+
+        /// <summary>Finds what the person names: first by x:Name or field name, then by its exact
+        /// visible text, then by visible text that starts with or contains the words; among several,
+        /// the kinds in <paramref name="preferidos"/> win.</summary>
+        public Elemento Buscar(string nombre, params string[] preferidos)
+        {
+            var candidatos = Elementos.Where(e => preferidos.Length == 0 || preferidos.Contains(e.Tipo)).ToList();
+            if (candidatos.Count == 0)
+                candidatos = Elementos;
+            Func<Elemento, bool>[] reglas =
+            {
+                e => Igual(e.Nombre, nombre),
+                e => Igual(e.Texto, nombre),
+                e => e.Texto != null && e.Texto.Trim().StartsWith(nombre.Trim(), StringComparison.CurrentCultureIgnoreCase),
+                e => e.Texto != null && e.Texto.IndexOf(nombre.Trim(), StringComparison.CurrentCultureIgnoreCase) >= 0,
+            };
+            foreach (var regla in reglas)
+            {
+                var hallados = candidatos.Where(regla).ToList();
+                if (hallados.Count > 0)
+                    return hallados.FirstOrDefault(e => e.Tocable) ?? hallados[0];
+            }
+            return null;
+        }
+
+        static bool Igual(string a, string b) =>
+            a != null && string.Equals(a.Trim(), b.Trim(), StringComparison.CurrentCultureIgnoreCase);
+    }
+}
