@@ -124,13 +124,13 @@ namespace Movil
             switch (elemento)
             {
                 case Label label:
-                    var textoLabel = label.FormattedText?.ToString() ?? label.Text;
+                    var textoLabel = Glifos(label.FormattedText?.ToString() ?? label.Text);
                     tocable = tocable || (label.FormattedText?.Spans.Any(s => s.GestureRecognizers.Count > 0) ?? false);
                     if (!string.IsNullOrWhiteSpace(textoLabel))
                         Anotar(label, tocable ? "link" : "label", nombre, textoLabel, $"\"{Linea(textoLabel)}\"", lista, fila, tocable);
                     return;
                 case Button boton:
-                    Anotar(boton, "button", nombre, boton.Text, $"{n}[{boton.Text}]{apagado}", lista, fila, true);
+                    Anotar(boton, "button", nombre, Glifos(boton.Text), $"{n}[{Glifos(boton.Text)}]{apagado}", lista, fila, true);
                     return;
                 case ImageButton imagen:
                     Anotar(imagen, "button", nombre, nombre, $"[{nombre ?? "image"}]{apagado}", lista, fila, true);
@@ -150,16 +150,20 @@ namespace Movil
                     Anotar(picker, "picker", nombre, picker.Title, $"{n}\"{picker.Title}\" = {elegido}{opciones}{apagado}", lista, fila, false);
                     return;
                 case DatePicker fecha:
-                    Anotar(fecha, "date", nombre, nombre, $"{n}= {fecha.Date:yyyy-MM-dd}{apagado}", lista, fila, false);
+                    var rotuloFecha = nombre ?? TextoVecino(fecha, true);
+                    Anotar(fecha, "date", nombre, rotuloFecha, $"{(rotuloFecha == null ? "" : rotuloFecha + " ")}= {fecha.Date:yyyy-MM-dd}{apagado}", lista, fila, false);
                     return;
                 case TimePicker hora:
-                    Anotar(hora, "time", nombre, nombre, $"{n}= {hora.Time:hh\\:mm}{apagado}", lista, fila, false);
+                    var rotuloHora = nombre ?? TextoVecino(hora, true);
+                    Anotar(hora, "time", nombre, rotuloHora, $"{(rotuloHora == null ? "" : rotuloHora + " ")}= {hora.Time:hh\\:mm}{apagado}", lista, fila, false);
                     return;
                 case Switch interruptor:
-                    Anotar(interruptor, "switch", nombre, nombre, $"{n}= {(interruptor.IsToggled ? "on" : "off")}{apagado}", lista, fila, true);
+                    var rotulo = nombre ?? TextoVecino(interruptor);
+                    Anotar(interruptor, "switch", nombre, rotulo, $"{(rotulo == null ? "" : rotulo + " ")}= {(interruptor.IsToggled ? "on" : "off")}{apagado}", lista, fila, true);
                     return;
                 case CheckBox casilla:
-                    Anotar(casilla, "check", nombre, nombre, $"{n}= {(casilla.IsChecked ? "[x]" : "[ ]")}{apagado}", lista, fila, true);
+                    var etiqueta = nombre ?? TextoVecino(casilla);
+                    Anotar(casilla, "check", nombre, etiqueta, $"{(etiqueta == null ? "" : etiqueta + " ")}= {(casilla.IsChecked ? "[x]" : "[ ]")}{apagado}", lista, fila, true);
                     return;
                 case ActivityIndicator indicador:
                     if (indicador.IsRunning)
@@ -178,7 +182,7 @@ namespace Movil
                 case Map mapa:
                     Anotar(mapa, "map", nombre, nombre, $"{n}{mapa.Pins.Count} pins", lista, fila, false);
                     foreach (var pin in mapa.Pins)
-                        Anotar(pin, "pin", Nombre(pin), pin.Label, $"\"{pin.Label}\" ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})", lista, fila, true);
+                        Anotar(pin, "pin", Nombre(pin), pin.Label, FormattableString.Invariant($"\"{pin.Label}\" ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})"), lista, fila, true);
                     return;
                 case ListView listView:
                     Filas(listView, nombre);
@@ -295,6 +299,23 @@ namespace Movil
             string.IsNullOrEmpty(valor) ? "\"\"" : secreto ? new string('*', valor.Length) : $"\"{valor}\"";
 
         static string Linea(string s) => s?.Replace("\r", "").Replace("\n", " / ");
+
+        /// <summary>The text of the label beside a nameless switch or check box (after it) or date or
+        /// time (before it), which the person reads as its name.</summary>
+        static string TextoVecino(View vista, bool antes = false)
+        {
+            var hermanos = (vista.Parent as Layout)?.Children.ToList();
+            if (hermanos == null)
+                return null;
+            var i = hermanos.IndexOf(vista);
+            var cerca = antes ? hermanos.Take(i).Reverse().Concat(hermanos.Skip(i + 1)) : hermanos.Skip(i + 1).Concat(hermanos.Take(i).Reverse());
+            var label = cerca.OfType<Label>().FirstOrDefault(l => l.IsVisible && !string.IsNullOrWhiteSpace(l.Text));
+            return label?.Text;
+        }
+
+        /// <summary>Icon-font glyphs (private use area) read as "icon:f0ac", so the person can name them.</summary>
+        static string Glifos(string s) =>
+            s == null ? null : string.Concat(s.Select(c => c >= '\uE000' && c <= '\uF8FF' ? $"icon:{(int)c:x}" : c.ToString()));
 
         /// <summary>Finds what the person names: first by x:Name or field name, then by its exact
         /// visible text, then by visible text that starts with or contains the words; among several,

@@ -80,14 +80,7 @@ namespace Movil
         void Arrancar()
         {
             Looper = Looper.PrepareMainLooper();
-            Looper.UnhandledException += e =>
-            {
-                lock (avisos)
-                {
-                    Fallos.Add(e);
-                    avisos.Add("app error: " + e.GetType().Name + ": " + e.Message);
-                }
-            };
+            Looper.UnhandledException += Fallo;
 
             // The countries' server address, before anything of the app runs.
             var url = ajustes.ApiUrl.EndsWith("/") ? ajustes.ApiUrl : ajustes.ApiUrl + "/";
@@ -129,6 +122,17 @@ namespace Movil
             var partes = texto.Split(',');
             return new Plugin.Geolocator.Abstractions.Position(
                 double.Parse(partes[0], CultureInfo.InvariantCulture), double.Parse(partes[1], CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>An exception the app let through: kept, and told with the next screen.</summary>
+        void Fallo(Exception e)
+        {
+            var donde = e.StackTrace?.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("at Pegasus."));
+            lock (avisos)
+            {
+                Fallos.Add(e);
+                avisos.Add("app error: " + e.GetType().Name + ": " + e.Message + (donde == null ? "" : " (" + donde + ")"));
+            }
         }
 
         void EnlaceAbierto(Uri uri)
@@ -201,20 +205,29 @@ namespace Movil
             var verbo = (espacio < 0 ? orden : orden.Substring(0, espacio)).ToLowerInvariant();
             var resto = espacio < 0 ? "" : orden.Substring(espacio + 1).Trim();
             string error;
-            switch (verbo)
+            try
             {
-                case "tap": error = EnUI(() => Tocar(resto)); break;
-                case "type": error = Separar(resto, out var nombre, out var escrito) ?? EnUI(() => Escribir(nombre, escrito)); break;
-                case "pick": error = Separar(resto, out var lista, out var opcion) ?? EnUI(() => Elegir(lista, opcion)); break;
-                case "row": error = EnUI(() => Fila(resto)); break;
-                case "scroll": error = EnUI(() => Desplazar(resto)); break;
-                case "back": error = EnUI(Atras); break;
-                case "answer": error = EnUI(() => Responder(resto)); break;
-                case "scan": error = Escanear(resto); break;
-                case "push": error = Empujar(resto); break;
-                case "show": return null;
-                case "quit": Apagar(); return null;
-                default: return $"unknown command '{verbo}' (tap, type, pick, row, scroll, back, answer, scan, push, show, quit)";
+                switch (verbo)
+                {
+                    case "tap": error = EnUI(() => Tocar(resto)); break;
+                    case "type": error = Separar(resto, out var nombre, out var escrito) ?? EnUI(() => Escribir(nombre, escrito)); break;
+                    case "pick": error = Separar(resto, out var lista, out var opcion) ?? EnUI(() => Elegir(lista, opcion)); break;
+                    case "row": error = EnUI(() => Fila(resto)); break;
+                    case "scroll": error = EnUI(() => Desplazar(resto)); break;
+                    case "back": error = EnUI(Atras); break;
+                    case "answer": error = EnUI(() => Responder(resto)); break;
+                    case "scan": error = Escanear(resto); break;
+                    case "push": error = Empujar(resto); break;
+                    case "show": return null;
+                    case "quit": Apagar(); return null;
+                    default: return $"unknown command '{verbo}' (tap, type, pick, row, scroll, back, answer, scan, push, show, quit)";
+                }
+            }
+            catch (Exception e)
+            {
+                // The app threw in the handler of the touch or key: the phone tells it and goes on.
+                Fallo(e is AggregateException a && a.InnerExceptions.Count == 1 ? a.InnerException : e);
+                error = null;
             }
             if (error == null)
                 EsperarQuieto();
