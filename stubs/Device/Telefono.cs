@@ -44,8 +44,12 @@ namespace Movil
         };
     }
 
+    /// <summary>The phone. Xamarin.Forms, the popup stack and the app's ModGlobal are global, so only
+    /// one phone may be on in a process at a time (tests that use it run one after another).</summary>
     public sealed class Telefono : IDisposable
     {
+        static Telefono encendido;
+
         readonly AjustesTelefono ajustes;
         readonly List<string> avisos = new List<string>();
         readonly Instrumentation instrumentacion = new Instrumentation();
@@ -69,11 +73,22 @@ namespace Movil
         /// LoadApplication) runs on the UI thread, then OnStart and OnResume; returns once the app is quiet.</summary>
         public static Telefono Encender(AjustesTelefono ajustes = null)
         {
+            if (encendido != null)
+                throw new InvalidOperationException("Another phone is on: switch it off (Apagar) first.");
             ajustes = ajustes ?? AjustesTelefono.DelEntorno();
             ajustes.CarpetaDatos = ajustes.CarpetaDatos ?? System.IO.Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Pegasus.Griffin");
             var telefono = new Telefono(ajustes);
-            telefono.Arrancar();
+            encendido = telefono;
+            try
+            {
+                telefono.Arrancar();
+            }
+            catch
+            {
+                telefono.Apagar();
+                throw;
+            }
             return telefono;
         }
 
@@ -556,12 +571,16 @@ namespace Movil
         /// stops the UI thread.</summary>
         public void Apagar()
         {
+            if (encendido == this && Looper == null)
+                encendido = null;
             if (Looper == null)
                 return;
             try
             {
                 EnUI(() =>
                 {
+                    if (Actividad == null)
+                        return;
                     if (PopupNavigation.Instance.PopupStack.Count > 0)
                         PopupNavigation.Instance.PopAllAsync();
                     instrumentacion.CallActivityOnPause(Actividad);
@@ -575,6 +594,7 @@ namespace Movil
                 Xamarin.Essentials.Launcher.Opened -= EnlaceAbierto;
                 Looper.Quit();
                 Looper = null;
+                encendido = null;
             }
         }
 
