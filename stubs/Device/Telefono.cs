@@ -244,8 +244,9 @@ namespace Movil
                 Fallo(e is AggregateException a && a.InnerExceptions.Count == 1 ? a.InnerException : e);
                 error = null;
             }
-            if (error == null)
-                EsperarQuieto();
+            if (error == null && !EsperarQuieto())
+                lock (avisos)
+                    avisos.Add($"the app is still working after {ajustes.Espera.TotalSeconds:0} s");
             return error;
         }
 
