@@ -1,0 +1,50 @@
+using Xunit;
+
+namespace Pegasus.Griffin.Tests.Jobs
+{
+    /// <summary>J1 choose the country on first start, J2 change the language.</summary>
+    public class InicioTests
+    {
+        [Fact]
+        public void ElegirPais_AbrePrincipalEnSuIdioma_YUnReinicioVuelveAPrincipal()
+        {
+            string datos;
+            using (var telefono = Escenario.Encender())
+            {
+                datos = telefono.Actividad.FilesDir;
+                telefono.EnPagina("SeleccionarPais");
+                var pantalla = telefono.Mostrar();
+                Assert.Contains("España", pantalla);
+                Assert.Contains("România", pantalla);
+
+                telefono.Hacer("tap România");
+                telefono.EnPagina("Principal");
+                Assert.Contains("[Autentificare]", telefono.Mostrar());
+                Assert.Same(Constantes.Romania, ModGlobal.PaisActual);
+            }
+            using (var telefono = Escenario.Encender(datos))
+            {
+                telefono.EnPagina("Principal");
+                Assert.Contains("[Autentificare]", telefono.Mostrar());
+            }
+        }
+
+        [Fact]
+        public void CambiarIdioma_DesdePrincipal_CambiaLosTextosYSeGuarda()
+        {
+            string datos;
+            using (var telefono = Escenario.Encender())
+            {
+                datos = telefono.Actividad.FilesDir;
+                telefono.Hacer("tap España");
+                Assert.Contains("[Acceder]", telefono.Mostrar());
+
+                telefono.Hacer("tap Idioma", "pick IdiomaBox English");
+                telefono.EnPagina("Principal");
+                Assert.Contains("[Sign in]", telefono.Mostrar());
+            }
+            using (var telefono = Escenario.Encender(datos))
+                Assert.Contains("[Sign in]", telefono.Mostrar());
+        }
+    }
+}
