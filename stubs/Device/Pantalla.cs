@@ -319,9 +319,13 @@ namespace Movil
 
         /// <summary>Finds what the person names: first by x:Name or field name, then by its exact
         /// visible text, then by visible text that starts with or contains the words; among several,
-        /// the kinds in <paramref name="preferidos"/> win.</summary>
+        /// the kinds in <paramref name="preferidos"/> win (or the N-th, for "NAME#N").</summary>
         public Elemento Buscar(string nombre, params string[] preferidos)
         {
+            // "NAME#N": the N-th (from 1) of the elements so named, e.g. the delete icon of the second row.
+            var orden = System.Text.RegularExpressions.Regex.Match(nombre, @"^(.+)#(\d+)$");
+            if (orden.Success)
+                nombre = orden.Groups[1].Value;
             var candidatos = Elementos.Where(e => preferidos.Length == 0 || preferidos.Contains(e.Tipo)).ToList();
             if (candidatos.Count == 0)
                 candidatos = Elementos;
@@ -335,6 +339,8 @@ namespace Movil
             foreach (var regla in reglas)
             {
                 var hallados = candidatos.Where(regla).ToList();
+                if (orden.Success)
+                    hallados = hallados.Skip(int.Parse(orden.Groups[2].Value) - 1).Take(1).ToList();
                 if (hallados.Count > 0)
                     return hallados.FirstOrDefault(e => e.Tocable) ?? hallados[0];
             }

@@ -114,6 +114,8 @@ namespace Pegasus.Griffin.ViewModels
                 ApiResponse<List<Matricula>> matriculasResponse = await ApiServices.ObtenerMatriculas();
                 if (matriculasResponse.Success)
                 {
+                    // Cleared again after the awaits: a refresh that overlapped this one may have filled it.
+                    TarjetasCliente.Clear();
                     foreach (Tarjeta tarjeta in tarjetasResponse.Data)
                     {
                         // Cards are rebuilt from fresh data here, but clearing keeps a reused
