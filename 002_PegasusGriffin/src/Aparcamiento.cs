@@ -62,8 +62,11 @@ namespace Pegasus.Griffin
         public string Tarifa { set; get; }
         [JsonProperty(PropertyName = "UsesEvteren")]
         public bool UsaEVTEREN { set; get; }
-        [JsonProperty(PropertyName = "Status")]
-        public string Estado { set; get; }
+
+        /// <summary>
+        /// Libre con plazas libres, Completo sin ellas, con el color de IconoPlazasColor
+        /// </summary>
+        public string Estado => PlazasLibres > 0 ? Language.Localizador_Libre : Language.Localizador_Completo;
 
         /// <summary>
         /// Servicios del aparcamiento

@@ -180,7 +180,8 @@ namespace Movil
                     Anotar(qr, "qr", nombre, qr.BarcodeValue, $"{n}{qr.BarcodeValue}", lista, fila, false);
                     return;
                 case Map mapa:
-                    Anotar(mapa, "map", nombre, nombre, $"{n}{mapa.Pins.Count} pins", lista, fila, false);
+                    var centro = mapa.VisibleRegion == null ? "" : FormattableString.Invariant($", centred on ({mapa.VisibleRegion.Center.Latitude:0.#####}, {mapa.VisibleRegion.Center.Longitude:0.#####})");
+                    Anotar(mapa, "map", nombre, nombre, $"{n}{mapa.Pins.Count} pins{centro}", lista, fila, false);
                     foreach (var pin in mapa.Pins)
                         Anotar(pin, "pin", Nombre(pin), pin.Label, FormattableString.Invariant($"\"{pin.Label}\" ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})"), lista, fila, true);
                     return;
