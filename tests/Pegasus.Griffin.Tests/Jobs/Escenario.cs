@@ -73,13 +73,18 @@ namespace Pegasus.Griffin.Tests.Jobs
         public static StringBuilder Correo { get; } = new StringBuilder();
 
         /// <summary>The phone with the app on a fresh data folder (or the one given, to restart).</summary>
-        public static Telefono Encender(string carpetaDatos = null, string posicion = null) =>
-            Telefono.Encender(new AjustesTelefono
+        public static Telefono Encender(string carpetaDatos = null, string posicion = null)
+        {
+            // A phone starts a new process: no session of the test before is left in memory.
+            ModGlobal.Token = null;
+            ModGlobal.ClientId = -1;
+            return Telefono.Encender(new AjustesTelefono
             {
                 ApiUrl = Url,
                 CarpetaDatos = carpetaDatos ?? Directory.CreateTempSubdirectory("pegasus").FullName,
                 Posicion = posicion,
             });
+        }
 
         /// <summary>Runs device commands one after another; a command that can't be done fails the test.</summary>
         public static void Hacer(this Telefono telefono, params string[] ordenes)
