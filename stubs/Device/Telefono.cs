@@ -381,12 +381,17 @@ namespace Movil
                     if (!DateTime.TryParse(texto, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dia)
                         && !DateTime.TryParse(texto, CultureInfo.CurrentCulture, DateTimeStyles.None, out dia))
                         return $"'{texto}' is not a date (e.g. 2025-03-31)";
+                    // As Android's dialog: the picker has the focus while it is open, and loses it when the date is set.
+                    vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                     fecha.Date = dia.Date;
+                    vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                     return null;
                 case TimePicker hora:
                     if (!TimeSpan.TryParse(texto, CultureInfo.InvariantCulture, out var momento))
                         return $"'{texto}' is not a time (e.g. 18:30)";
+                    vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                     hora.Time = momento;
+                    vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                     return null;
                 case InputView _:
                     // As a keyboard: the box gets the focus, the text is typed, Done is pressed, the focus leaves.

@@ -402,7 +402,7 @@ public class Store
 
     /// <summary>
     /// What car-park equipment would have recorded for a client's first plate: a dozen stays over the last four
-    /// weeks (one still inside, one refunded) with their payments, and a few meter fines (one pending, one past its
+    /// weeks (one still inside, one refunded) with their payments, and a few meter fines (two pending, three past their
     /// cancellation deadline, one already paid).
     /// </summary>
     public void SeedActivity(Client c, Plate p)
@@ -433,6 +433,8 @@ public class Store
         Fines.Add(F(0, 20, 120, 10m, 1));
         Fines.Add(F(1, 45, 60, 6m, 1));
         Fines.Add(F(0, 2 * 24 * 60, 120, 10m, 1));
+        Fines.Add(F(1, 5 * 24 * 60, 60, 6m, 1));
+        Fines.Add(F(0, 12 * 24 * 60, 120, 10m, 1));
         var paid = F(1, 10 * 24 * 60, 60, 6m, 2);
         paid.CancellationDate = paid.IssueDateUTC.AddMinutes(25).ToLocalTime();
         Fines.Add(paid);

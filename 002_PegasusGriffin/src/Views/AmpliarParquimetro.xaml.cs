@@ -18,7 +18,7 @@ namespace Pegasus.Griffin.Views
         AmpliarParquimetroViewModel ViewModel;
 
         //Solucionar problema multiple header
-        bool semaforoRojo = true;
+        bool semaforoRojo = false;
         /// <summary>
         /// The view model is built here, but BindingContext and InitializeComponent wait until
         /// InicializarDatos succeeds, so EndDatePicker, EndTimePicker and ComprarBtn are null until
@@ -33,8 +33,8 @@ namespace Pegasus.Griffin.Views
         protected override async void InicializarFormulario()
         {
             await PopupNavigation.Instance.PushAsync(new LoadingPage(""));
-            // Polls every 40 ms until semaforoRojo is true. The constructor always sets it true,
-            // so as shown the loop never runs.
+            // Called from the base constructor: polls every 40 ms until this page's constructor
+            // has set the view model and semaforoRojo.
             while( !semaforoRojo ) //Solucionar problema multiple header
             {
                 await Task.Delay( 40 );
