@@ -381,7 +381,7 @@ namespace Movil
                     if (!DateTime.TryParse(texto, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dia)
                         && !DateTime.TryParse(texto, CultureInfo.CurrentCulture, DateTimeStyles.None, out dia))
                         return $"'{texto}' is not a date (e.g. 2025-03-31)";
-                    // As Android's dialog: the picker has the focus while it is open, and loses it when the date is set.
+                    // As Android: the picker gets the focus while its dialog is open and loses it when the dialog closes.
                     vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                     fecha.Date = dia.Date;
                     vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
