@@ -136,7 +136,9 @@ namespace Movil
                     Anotar(imagen, "button", nombre, nombre, $"[{nombre ?? "image"}]{apagado}", lista, fila, true);
                     return;
                 case Entry entrada:
-                    Anotar(entrada, "entry", nombre, entrada.Placeholder, $"{n}\"{entrada.Placeholder}\" = {Escrito(entrada.Text, entrada.IsPassword)}{apagado}", lista, fila, false);
+                    // A box with no name and no placeholder is read by the label above it.
+                    var rotuloEntrada = nombre == null && string.IsNullOrEmpty(entrada.Placeholder) ? TextoVecino(entrada, true) : null;
+                    Anotar(entrada, "entry", nombre, rotuloEntrada ?? entrada.Placeholder, $"{n}{(rotuloEntrada == null ? "" : rotuloEntrada + " ")}\"{entrada.Placeholder}\" = {Escrito(entrada.Text, entrada.IsPassword)}{apagado}", lista, fila, false);
                     return;
                 case Editor editor:
                     Anotar(editor, "entry", nombre, editor.Placeholder, $"{n}\"{editor.Placeholder}\" = {Escrito(editor.Text, false)}{apagado}", lista, fila, false);
@@ -300,8 +302,8 @@ namespace Movil
 
         static string Linea(string s) => s?.Replace("\r", "").Replace("\n", " / ");
 
-        /// <summary>The text of the label beside a nameless switch or check box (after it) or date or
-        /// time (before it), which the person reads as its name.</summary>
+        /// <summary>The text of the label beside a nameless switch or check box (after it) or date,
+        /// time or text box (before it), which the person reads as its name.</summary>
         static string TextoVecino(View vista, bool antes = false)
         {
             var hermanos = (vista.Parent as Layout)?.Children.ToList();

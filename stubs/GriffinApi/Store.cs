@@ -49,7 +49,10 @@ public class Seed
     public List<Meter> ParkingMeters { get; set; }
     public List<DiasEspecialesDto> SpecialDates { get; set; }
     public List<Charger> Chargers { get; set; }
+    public List<OfficeClient> Clients { get; set; }
 }
+/// <summary>An account a car-park office opened: name, e-mail and the password handed out; the rest is missing.</summary>
+public class OfficeClient { public string Name { get; set; } public string Email { get; set; } public string Password { get; set; } public int CountryId { get; set; } public string CultureId { get; set; } }
 public class Country { public int CountryId { get; set; } public string Name { get; set; } public decimal TaxValue { get; set; } public List<Province> Provinces { get; set; } }
 public class Province { public int ProvinceId { get; set; } public string Name { get; set; } public List<City> Cities { get; set; } }
 public class City { public int CityId { get; set; } public string Name { get; set; } }
@@ -315,7 +318,13 @@ public class Store
     public List<Charge> Charges { get; } = [];
     private int lastId = 1000;
 
-    public static Store Load(string path) => new() { Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json) };
+    public static Store Load(string path)
+    {
+        var store = new Store { Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json) };
+        foreach (var o in store.Seed.Clients ?? [])
+            store.Clients.Add(new Client { ClientId = store.NewId(), Name = o.Name, Email = o.Email, Password = Hash(o.Password), CountryId = o.CountryId, CultureId = o.CultureId });
+        return store;
+    }
 
     public int NewId() => ++lastId;
 

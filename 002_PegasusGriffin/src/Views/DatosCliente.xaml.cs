@@ -115,6 +115,8 @@ namespace Pegasus.Griffin.Views
             }
 
             ViewModelMessage result = await ViewModel.ActualizarListas();
+            // With no saved province no event has ended the start-up phase; the user's first pick must not be skipped.
+            InitializingLists = false;
             if (!result.Success)
             {
                 await DisplayAlert(Language.ERROR, Language.ERROR_Servidor, Language.Aceptar);
