@@ -9,7 +9,8 @@ namespace Movil
         const string Ayuda =
             "commands: tap NAME | type NAME TEXT | pick NAME ITEM | row [LIST] N | scroll [LIST] | back | answer TEXT |\n" +
             "          scan TEXT | push key=value ... (push token=T: new push token) | show | quit\n" +
-            "          NAME is an x:Name, a field name or the visible text; \"quotes\" keep spaces; tap outside closes a popup";
+            "          NAME is an x:Name, a field name or the visible text; \"quotes\" keep spaces; tap outside closes a popup;\n" +
+            "          tap link:TEXT (check:, button:, switch:) taps only that kind";
 
         public static int Main()
         {

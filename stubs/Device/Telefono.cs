@@ -280,7 +280,9 @@ namespace Movil
                 popup.SendBackgroundClick();
                 return null;
             }
-            var elemento = pantalla.Buscar(nombre);
+            // "link:TEXT" (or check:, button:, switch:) names only that kind, where a check box reads as the link beside it.
+            var tipo = System.Text.RegularExpressions.Regex.Match(nombre, "^(link|check|button|switch):(.+)$");
+            var elemento = tipo.Success ? pantalla.Buscar(tipo.Groups[2].Value, tipo.Groups[1].Value) : pantalla.Buscar(nombre);
             if (elemento == null)
                 return $"nothing called '{nombre}' on the screen";
             if (elemento.Objeto is VisualElement apagado && !apagado.IsEnabled)
