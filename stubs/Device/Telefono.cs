@@ -274,6 +274,7 @@ namespace Movil
 
         string Tocar(string nombre)
         {
+            nombre = nombre.Trim('"');
             var pantalla = Pantalla.Tomar(Plataforma);
             if (pantalla.Pagina is PopupPage popup && (nombre.Equals("outside", StringComparison.OrdinalIgnoreCase)))
             {
