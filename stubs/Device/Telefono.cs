@@ -274,13 +274,16 @@ namespace Movil
 
         string Tocar(string nombre)
         {
+            nombre = nombre.Trim('"');
             var pantalla = Pantalla.Tomar(Plataforma);
             if (pantalla.Pagina is PopupPage popup && (nombre.Equals("outside", StringComparison.OrdinalIgnoreCase)))
             {
                 popup.SendBackgroundClick();
                 return null;
             }
-            var elemento = pantalla.Buscar(nombre);
+            // "link:TEXT" (or check:, button:, switch:) names only that kind, where a check box reads as the link beside it.
+            var tipo = System.Text.RegularExpressions.Regex.Match(nombre, "^(link|check|button|switch):(.+)$");
+            var elemento = tipo.Success ? pantalla.Buscar(tipo.Groups[2].Value, tipo.Groups[1].Value) : pantalla.Buscar(nombre);
             if (elemento == null)
                 return $"nothing called '{nombre}' on the screen";
             if (elemento.Objeto is VisualElement apagado && !apagado.IsEnabled)
@@ -381,12 +384,17 @@ namespace Movil
                     if (!DateTime.TryParse(texto, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dia)
                         && !DateTime.TryParse(texto, CultureInfo.CurrentCulture, DateTimeStyles.None, out dia))
                         return $"'{texto}' is not a date (e.g. 2025-03-31)";
+                    // As Android: the picker gets the focus while its dialog is open and loses it when the dialog closes.
+                    vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                     fecha.Date = dia.Date;
+                    vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                     return null;
                 case TimePicker hora:
                     if (!TimeSpan.TryParse(texto, CultureInfo.InvariantCulture, out var momento))
                         return $"'{texto}' is not a time (e.g. 18:30)";
+                    vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                     hora.Time = momento;
+                    vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                     return null;
                 case InputView _:
                     // As a keyboard: the box gets the focus, the text is typed, Done is pressed, the focus leaves.

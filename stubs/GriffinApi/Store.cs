@@ -49,7 +49,10 @@ public class Seed
     public List<Meter> ParkingMeters { get; set; }
     public List<DiasEspecialesDto> SpecialDates { get; set; }
     public List<Charger> Chargers { get; set; }
+    public List<OfficeClient> Clients { get; set; }
 }
+/// <summary>An account a car-park office opened: name, e-mail and the password handed out; the rest is missing.</summary>
+public class OfficeClient { public string Name { get; set; } public string Email { get; set; } public string Password { get; set; } public int CountryId { get; set; } public string CultureId { get; set; } }
 public class Country { public int CountryId { get; set; } public string Name { get; set; } public decimal TaxValue { get; set; } public List<Province> Provinces { get; set; } }
 public class Province { public int ProvinceId { get; set; } public string Name { get; set; } public List<City> Cities { get; set; } }
 public class City { public int CityId { get; set; } public string Name { get; set; } }
@@ -315,7 +318,13 @@ public class Store
     public List<Charge> Charges { get; } = [];
     private int lastId = 1000;
 
-    public static Store Load(string path) => new() { Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json) };
+    public static Store Load(string path)
+    {
+        var store = new Store { Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json) };
+        foreach (var o in store.Seed.Clients ?? [])
+            store.Clients.Add(new Client { ClientId = store.NewId(), Name = o.Name, Email = o.Email, Password = Hash(o.Password), CountryId = o.CountryId, CultureId = o.CultureId });
+        return store;
+    }
 
     public int NewId() => ++lastId;
 
@@ -402,7 +411,7 @@ public class Store
 
     /// <summary>
     /// What car-park equipment would have recorded for a client's first plate: a dozen stays over the last four
-    /// weeks (one still inside, one refunded) with their payments, and a few meter fines (one pending, one past its
+    /// weeks (one still inside, one refunded) with their payments, and a few meter fines (two pending, three past their
     /// cancellation deadline, one already paid).
     /// </summary>
     public void SeedActivity(Client c, Plate p)
@@ -433,6 +442,8 @@ public class Store
         Fines.Add(F(0, 20, 120, 10m, 1));
         Fines.Add(F(1, 45, 60, 6m, 1));
         Fines.Add(F(0, 2 * 24 * 60, 120, 10m, 1));
+        Fines.Add(F(1, 5 * 24 * 60, 60, 6m, 1));
+        Fines.Add(F(0, 12 * 24 * 60, 120, 10m, 1));
         var paid = F(1, 10 * 24 * 60, 60, 6m, 2);
         paid.CancellationDate = paid.IssueDateUTC.AddMinutes(25).ToLocalTime();
         Fines.Add(paid);
