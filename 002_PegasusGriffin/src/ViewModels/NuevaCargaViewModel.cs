@@ -127,7 +127,7 @@ namespace Pegasus.Griffin.ViewModels
             ApiResponse<TarifaCargadoresResponse> tarifa = await ApiServices.ObtenerTarifaCargadores(idParking);
             if (tarifa.Success && tarifa.Data != null)
             {
-                TarifaString = $"{ModGlobal.PaisActual.FormatearImporte(tarifa.Data.ImporteConImpuesto)} ({Language.NuevaCarga_TarifaImpuesto} {tarifa.Data.NombreImpuesto})";
+                TarifaString = $"{ModGlobal.PaisActual.FormatearImporte(tarifa.Data.ImporteConImpuesto)} {Language.NuevaCarga_TarifaImpuesto} {tarifa.Data.NombreImpuesto}";
             }
             return new ViewModelMessage(tarifa);
         }

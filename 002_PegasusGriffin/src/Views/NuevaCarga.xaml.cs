@@ -106,12 +106,13 @@ namespace Pegasus.Griffin.Views
                 }
                 else
                 {
+                    // StartCharge closes the loading popup itself; the popup open now may be
+                    // CargaActual's own.
                     await StartCharge();
+                    return;
                 }
             }
 
-            // StartCharge may already have closed the loading popup, so only pop when one is still
-            // open.
             if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAsync(true);
         }
 
