@@ -312,8 +312,10 @@ namespace Movil
                 return null;
             var i = hermanos.IndexOf(vista);
             var cerca = antes ? hermanos.Take(i).Reverse().Concat(hermanos.Skip(i + 1)) : hermanos.Skip(i + 1).Concat(hermanos.Take(i).Reverse());
-            var label = cerca.OfType<Label>().FirstOrDefault(l => l.IsVisible && !string.IsNullOrWhiteSpace(l.Text));
-            return label?.Text;
+            // A formatted label is read by its plain words: its underlined words are a link of their own.
+            string Texto(Label l) => l.FormattedText == null ? l.Text : string.Concat(l.FormattedText.Spans.Where(s => s.TextDecorations == TextDecorations.None).Select(s => s.Text)).Trim();
+            var label = cerca.OfType<Label>().FirstOrDefault(l => l.IsVisible && !string.IsNullOrWhiteSpace(Texto(l)));
+            return label == null ? null : Texto(label);
         }
 
         /// <summary>Icon-font glyphs (private use area) read as "icon:f0ac", so the person can name them.</summary>

@@ -466,6 +466,12 @@ namespace Movil
         {
             var pantalla = Pantalla.Tomar(Plataforma);
             var vista = BuscarLista(pantalla, string.IsNullOrWhiteSpace(lista) ? null : lista.Trim().Trim('"'), out var error);
+            if (vista == null && string.IsNullOrWhiteSpace(lista) && Desplazable(pantalla.Pagina) is ScrollView sv)
+            {
+                // No list: the page's scroll view (rows built by hand) goes to its end, which raises Scrolled.
+                ((IScrollViewController)sv).SetScrolledPosition(0, Math.Max(0, sv.ContentSize.Height - sv.Height));
+                return null;
+            }
             if (vista == null)
                 return error;
             if (vista is ListView lv)
@@ -481,6 +487,9 @@ namespace Movil
             }
             return "not a list";
         }
+
+        static ScrollView Desplazable(Element e) => e as ScrollView
+            ?? ((IElementController)e)?.LogicalChildren.Select(Desplazable).FirstOrDefault(v => v != null);
 
         static View BuscarLista(Pantalla pantalla, string nombre, out string error)
         {

@@ -41,6 +41,12 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
             DependencyService.Register<IDeserializer, Deserializer>();
+            // The app's [assembly: Dependency] services, registered by name so they are found even when the
+            // dependency service was first used before this Init (it scans the assemblies only once).
+            var registrar = typeof(DependencyService).GetMethods().Single(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 2);
+            foreach (var d in activity.GetType().Assembly.GetCustomAttributesData().Where(d => d.AttributeType == typeof(DependencyAttribute)))
+                foreach (var servicio in ((Type)d.ConstructorArguments[0].Value).GetInterfaces())
+                    registrar.MakeGenericMethod(servicio, (Type)d.ConstructorArguments[0].Value).Invoke(null, null);
             IsInitialized = true;
         }
 
