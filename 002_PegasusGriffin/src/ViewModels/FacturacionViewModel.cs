@@ -182,11 +182,13 @@ namespace Pegasus.Griffin.ViewModels
             ApiResponse<FacturacionResponse> response = await ApiServices.ObtenerDatosFacturacion();
             if (response.Success)
             {
-                FacturacionResponse = response.Data;
+                // A client without billing data gets an empty form.
+                FacturacionResponse = response.Data ?? new FacturacionResponse();
 
                 // FacturacionRequest exists only if this call succeeds. InicializarListas and
                 // every other member read it without a null check.
                 FacturacionRequest = new PerfilFacturacionRequest(FacturacionResponse.Nombre, FacturacionResponse.NIF, FacturacionResponse.Direccion, FacturacionResponse.Cp, FacturacionResponse.Ciudad, FacturacionResponse.Provincia, FacturacionResponse.Pais);
+                FacturacionRequest.TradeRegisterNumber = FacturacionResponse.TradeRegisterNumber;
             }
 
             return new ViewModelMessage(response);

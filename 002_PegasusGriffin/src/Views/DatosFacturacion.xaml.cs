@@ -41,9 +41,9 @@ namespace Pegasus.Griffin.Views
                 // against the loaded data. The page is only built when loading succeeds.
                 BindingContext = ViewModel;
                 InitializeComponent();
-                // With no saved country, no initial province selection will clear the flag, so it
+                // With no saved province, no initial province selection will clear the flag, so it
                 // is cleared here.
-                if (ViewModel.FacturacionRequest.Pais <= 0)
+                if (ViewModel.FacturacionRequest.Provincia <= 0)
                 {
                     InitializingLists = false;
                 }
