@@ -57,6 +57,7 @@ Api("POST", "LoginV2/Authenticate", x =>
     var r = x.Body<LoginReq>();
     var c = store.Clients.FirstOrDefault(c => string.Equals(c.Email, r.Login?.Trim(), StringComparison.OrdinalIgnoreCase));
     if (c == null || c.Password != Store.Hash(r.Password)) throw new ApiError(R.LOGIN_INCORRECT, "The e-mail or the password is not correct.");
+    if (!string.IsNullOrEmpty(r.TokenPush) && r.TokenPush != c.TokenPush) Console.WriteLine($"[push] notifications for {c.Email} go to device {r.TokenPush}");
     c.TokenPush = r.TokenPush ?? c.TokenPush;
     var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
     var expires = DateTime.Now.AddDays(30);

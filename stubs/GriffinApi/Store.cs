@@ -49,7 +49,9 @@ public class Seed
     public List<Meter> ParkingMeters { get; set; }
     public List<DiasEspecialesDto> SpecialDates { get; set; }
     public List<Charger> Chargers { get; set; }
+    public List<OldAccount> OldAccounts { get; set; }
 }
+public class OldAccount { public string Email { get; set; } public string Password { get; set; } public string CultureId { get; set; } }
 public class Country { public int CountryId { get; set; } public string Name { get; set; } public decimal TaxValue { get; set; } public List<Province> Provinces { get; set; } }
 public class Province { public int ProvinceId { get; set; } public string Name { get; set; } public List<City> Cities { get; set; } }
 public class City { public int CityId { get; set; } public string Name { get; set; } }
@@ -315,7 +317,15 @@ public class Store
     public List<Charge> Charges { get; } = [];
     private int lastId = 1000;
 
-    public static Store Load(string path) => new() { Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json) };
+    /// <summary>The catalogue, and the accounts carried over from the old system (e-mail and password only: their first
+    /// login asks to complete the data).</summary>
+    public static Store Load(string path)
+    {
+        var store = new Store { Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json) };
+        foreach (var a in store.Seed.OldAccounts ?? [])
+            store.Clients.Add(new Client { ClientId = store.NewId(), Email = a.Email, Password = Hash(a.Password), CultureId = a.CultureId });
+        return store;
+    }
 
     public int NewId() => ++lastId;
 

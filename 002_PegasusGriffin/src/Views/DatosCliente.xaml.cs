@@ -93,6 +93,9 @@ namespace Pegasus.Griffin.Views
             // Loading the saved country and province may fire PaisSelected and ProvinciaSelected.
             // InitializingLists stops those calls from clearing the saved province and town.
             await ViewModel.InicializarListas();
+            // With no saved country there is no saved province to wait for.
+            if (ViewModel.Pais < 0)
+                InitializingLists = false;
 
             ProvinciaPicker.IsEnabled = ViewModel.Pais > -1;
             PuebloPicker.IsEnabled = ViewModel.Provincia > -1;
