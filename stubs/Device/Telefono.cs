@@ -593,6 +593,7 @@ namespace Movil
             finally
             {
                 Xamarin.Essentials.Launcher.Opened -= EnlaceAbierto;
+                CrossPushNotification.Current.Apagar();
                 Looper.Quit();
                 Looper = null;
                 encendido = null;

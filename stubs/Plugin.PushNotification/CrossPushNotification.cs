@@ -56,5 +56,14 @@ namespace Plugin.PushNotification
         {
             OnNotificationReceived?.Invoke(this, new PushNotificationDataEventArgs(data));
         }
+
+        /// <summary>
+        /// The device calls this when the phone switches off: the app's handlers go with the app.
+        /// </summary>
+        public void Apagar()
+        {
+            OnTokenRefresh = null;
+            OnNotificationReceived = null;
+        }
     }
 }
