@@ -136,7 +136,9 @@ namespace Movil
                     Anotar(imagen, "button", nombre, nombre, $"[{nombre ?? "image"}]{apagado}", lista, fila, true);
                     return;
                 case Entry entrada:
-                    Anotar(entrada, "entry", nombre, entrada.Placeholder, $"{n}\"{entrada.Placeholder}\" = {Escrito(entrada.Text, entrada.IsPassword)}{apagado}", lista, fila, false);
+                    // A box with no name and no placeholder is read by the label above it.
+                    var rotuloEntrada = nombre == null && string.IsNullOrEmpty(entrada.Placeholder) ? TextoVecino(entrada, true) : null;
+                    Anotar(entrada, "entry", nombre, rotuloEntrada ?? entrada.Placeholder, $"{n}{(rotuloEntrada == null ? "" : rotuloEntrada + " ")}\"{entrada.Placeholder}\" = {Escrito(entrada.Text, entrada.IsPassword)}{apagado}", lista, fila, false);
                     return;
                 case Editor editor:
                     Anotar(editor, "entry", nombre, editor.Placeholder, $"{n}\"{editor.Placeholder}\" = {Escrito(editor.Text, false)}{apagado}", lista, fila, false);
@@ -180,7 +182,8 @@ namespace Movil
                     Anotar(qr, "qr", nombre, qr.BarcodeValue, $"{n}{qr.BarcodeValue}", lista, fila, false);
                     return;
                 case Map mapa:
-                    Anotar(mapa, "map", nombre, nombre, $"{n}{mapa.Pins.Count} pins", lista, fila, false);
+                    var centro = mapa.VisibleRegion == null ? "" : FormattableString.Invariant($", centred on ({mapa.VisibleRegion.Center.Latitude:0.#####}, {mapa.VisibleRegion.Center.Longitude:0.#####})");
+                    Anotar(mapa, "map", nombre, nombre, $"{n}{mapa.Pins.Count} pins{centro}", lista, fila, false);
                     foreach (var pin in mapa.Pins)
                         Anotar(pin, "pin", Nombre(pin), pin.Label, FormattableString.Invariant($"\"{pin.Label}\" ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})"), lista, fila, true);
                     return;
@@ -300,8 +303,8 @@ namespace Movil
 
         static string Linea(string s) => s?.Replace("\r", "").Replace("\n", " / ");
 
-        /// <summary>The text of the label beside a nameless switch or check box (after it) or date or
-        /// time (before it), which the person reads as its name.</summary>
+        /// <summary>The text of the label beside a nameless switch or check box (after it) or date,
+        /// time or text box (before it), which the person reads as its name.</summary>
         static string TextoVecino(View vista, bool antes = false)
         {
             var hermanos = (vista.Parent as Layout)?.Children.ToList();

@@ -93,9 +93,6 @@ namespace Pegasus.Griffin.Views
             // Loading the saved country and province may fire PaisSelected and ProvinciaSelected.
             // InitializingLists stops those calls from clearing the saved province and town.
             await ViewModel.InicializarListas();
-            // With no saved country there is no saved province to wait for.
-            if (ViewModel.Pais < 0)
-                InitializingLists = false;
 
             ProvinciaPicker.IsEnabled = ViewModel.Pais > -1;
             PuebloPicker.IsEnabled = ViewModel.Provincia > -1;
@@ -118,6 +115,8 @@ namespace Pegasus.Griffin.Views
             }
 
             ViewModelMessage result = await ViewModel.ActualizarListas();
+            // With no saved province no event has ended the start-up phase; the user's first pick must not be skipped.
+            InitializingLists = false;
             if (!result.Success)
             {
                 await DisplayAlert(Language.ERROR, Language.ERROR_Servidor, Language.Aceptar);
