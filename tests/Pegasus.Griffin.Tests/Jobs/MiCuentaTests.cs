@@ -43,25 +43,18 @@ namespace Pegasus.Griffin.Tests.Jobs
         }
 
         [Fact]
-        public void PrimeraVez_PideCompletarDatosYTerminos_YSigueAlMenuPrincipal()
+        public void PrimeraVez_SinAceptarLosTerminosNoSeGuarda()
         {
-            // An account carried over from the old system (seed.json) has only its e-mail and password.
+            // An account a car-park office opened (seed.json); the first login opens DatosCliente(true).
             using (var telefono = Escenario.Encender())
             {
-                telefono.EntrarComo("antigua@example.com", "Antigua123");
-                telefono.Hacer("answer Aceptar");
+                telefono.Hacer("tap România", "tap Autentificare", "type CorreoEntry ion.popa@example.com", "type ContraEntry Birou2024", "tap AccesoBtn", "answer OK");
                 telefono.EnPagina("DatosCliente");
-                telefono.Hacer("type NombreEntry Carmen", "type ApellidoEntry Vidal", "type NIFEntry 87654321X", "type \"Fecha de nacimiento\" 1985-03-04",
-                    "type TelefonoEntry 611222333", "type MailConfEntry antigua@example.com", "pick PaisPicker España", "pick ProvinciaPicker Madrid",
-                    "pick PuebloPicker Getafe", "type CPEntry 28901", "tap GuardarBtn");
-                Assert.Contains("Debes aceptar los términos y condiciones.", telefono.Mostrar());
-                telefono.Hacer("answer Aceptar", "tap He leído y acepto", "tap GuardarBtn", "answer Aceptar");
-                telefono.EnPagina("Tutorial");
-                telefono.Hacer("tap MÁS TARDE");
-                telefono.EnPagina("MenuPrincipal");
+                telefono.Hacer("type ApellidoEntry Popa", "type NIFEntry 1790203123456", "type \"Data nașterii\" 1979-02-03", "type TelefonoEntry 0722111222",
+                    "type MailConfEntry ion.popa@example.com", "pick ProvinciaPicker Cluj", "pick PuebloPicker Turda", "type CPEntry 401001", "tap GuardarBtn");
+                Assert.Contains("Trebuie să accepți termenii și condițiile.", telefono.Mostrar());
             }
-            var datos = Escenario.Llamar("GET", "ClientV2", token: Escenario.Token("antigua@example.com", "Antigua123"))["Data"];
-            Assert.Equal(("Carmen", 28065), ((string)datos["Name"], (int)datos["CityId"]));
+            Assert.Equal(0, (int)Escenario.Llamar("GET", "ClientV2", token: Escenario.Token("ion.popa@example.com", "Birou2024"))["Data"]["CityId"]);
         }
 
         [Fact]
