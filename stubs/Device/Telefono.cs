@@ -610,6 +610,7 @@ namespace Movil
             finally
             {
                 Xamarin.Essentials.Launcher.Opened -= EnlaceAbierto;
+                CrossPushNotification.Current.Apagar();
                 Looper.Quit();
                 Looper = null;
                 encendido = null;
