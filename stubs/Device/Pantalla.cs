@@ -1,7 +1,6 @@
-// Stands in for the phone's screen: what the person sees of the page on top (popup > modal >
-// navigation page), as lines of text, and the elements on it that the person can name in a command.
+// Stands in for the phone's screen: what the person sees of the page on top (popup > navigation
+// page), as lines of text, and the elements on it that the person can name in a command.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -9,6 +8,7 @@ using System.Text;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Platform.Android;
 using ZXing.Net.Mobile.Forms;
@@ -23,9 +23,8 @@ namespace Movil
         public string Tipo { get; set; }
         public string Nombre { get; set; }
         public string Texto { get; set; }
-        public View Lista { get; set; }
+        public ListView Lista { get; set; }
         public int Fila { get; set; }
-        public object Item { get; set; }
         public Cell Celda { get; set; }
         public bool Tocable { get; set; }
     }
@@ -35,14 +34,14 @@ namespace Movil
     {
         public Page Pagina { get; private set; }
         public List<Elemento> Elementos { get; } = new List<Elemento>();
-        public IReadOnlyList<object> Dialogos { get; private set; }
+        public IReadOnlyList<AlertArguments> Dialogos { get; private set; }
         readonly StringBuilder texto = new StringBuilder();
         readonly Dictionary<object, string> nombres = new Dictionary<object, string>(ReferenceEqualityComparer.Instance);
 
         public override string ToString() => texto.ToString();
 
-        /// <summary>The page the person sees on top: the last popup, else the top modal page, else
-        /// the current page of the main page.</summary>
+        /// <summary>The page the person sees on top: the last popup, else the current page of the
+        /// main page.</summary>
         public static Page PaginaArriba(Platform plataforma) =>
             (Page)PopupNavigation.Instance.PopupStack.LastOrDefault() ?? plataforma.VisiblePage;
 
@@ -62,31 +61,17 @@ namespace Movil
             else
             {
                 Nombrar(Pagina);
-                var clase = Pagina is PopupPage ? "popup" : Pagina.Navigation.ModalStack.Contains(Pagina) ? "modal" : "page";
+                var clase = Pagina is PopupPage ? "popup" : "page";
                 var titulo = string.IsNullOrEmpty(Pagina.Title) ? "" : ": " + Pagina.Title;
                 texto.AppendLine($"== {clase} {Pagina.GetType().Name}{titulo} ==");
-                foreach (var item in Pagina.ToolbarItems)
-                    Anotar(item, "toolbar", Nombre(item), item.Text, $"[{item.Text}]", null, 0, true);
                 Recorrer(Pagina, null, 0, false);
             }
             foreach (var dialogo in Dialogos)
                 texto.AppendLine(DescribirDialogo(dialogo));
         }
 
-        public static string DescribirDialogo(object dialogo)
-        {
-            switch (dialogo)
-            {
-                case Xamarin.Forms.Internals.AlertArguments a:
-                    return $"alert  \"{a.Title}\" \"{a.Message}\" " + string.Join(" ", new[] { a.Accept, a.Cancel }.Where(b => b != null).Select(b => $"[{b}]"));
-                case Xamarin.Forms.Internals.ActionSheetArguments h:
-                    return $"sheet  \"{h.Title}\" " + string.Join(" ", (h.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { h.Destruction, h.Cancel }).Where(b => b != null).Select(b => $"[{b}]"));
-                case Xamarin.Forms.Internals.PromptArguments q:
-                    return $"prompt \"{q.Title}\" \"{q.Message}\" (answer with the text, or [{q.Cancel}])";
-                default:
-                    return dialogo.ToString();
-            }
-        }
+        public static string DescribirDialogo(AlertArguments a) =>
+            $"alert  \"{a.Title}\" \"{a.Message}\" " + string.Join(" ", new[] { a.Accept, a.Cancel }.Where(b => b != null).Select(b => $"[{b}]"));
 
         /// <summary>Names the fields (x:Name or fields of pages built in code) of the element's
         /// class and its bases declared outside Xamarin.Forms.</summary>
@@ -111,7 +96,7 @@ namespace Movil
             return objeto is Element e && !string.IsNullOrEmpty(e.StyleId) && e.StyleId != e.GetType().FullName ? e.StyleId : null;
         }
 
-        void Recorrer(Element elemento, View lista, int fila, bool tocable)
+        void Recorrer(Element elemento, ListView lista, int fila, bool tocable)
         {
             if (elemento is VisualElement visual && !visual.IsVisible)
                 return;
@@ -132,19 +117,10 @@ namespace Movil
                 case Button boton:
                     Anotar(boton, "button", nombre, Glifos(boton.Text), $"{n}[{Glifos(boton.Text)}]{apagado}", lista, fila, true);
                     return;
-                case ImageButton imagen:
-                    Anotar(imagen, "button", nombre, nombre, $"[{nombre ?? "image"}]{apagado}", lista, fila, true);
-                    return;
                 case Entry entrada:
                     // A box with no name and no placeholder is read by the label above it.
                     var rotuloEntrada = nombre == null && string.IsNullOrEmpty(entrada.Placeholder) ? TextoVecino(entrada, true) : null;
                     Anotar(entrada, "entry", nombre, rotuloEntrada ?? entrada.Placeholder, $"{n}{(rotuloEntrada == null ? "" : rotuloEntrada + " ")}\"{entrada.Placeholder}\" = {Escrito(entrada.Text, entrada.IsPassword)}{apagado}", lista, fila, false);
-                    return;
-                case Editor editor:
-                    Anotar(editor, "entry", nombre, editor.Placeholder, $"{n}\"{editor.Placeholder}\" = {Escrito(editor.Text, false)}{apagado}", lista, fila, false);
-                    return;
-                case SearchBar busqueda:
-                    Anotar(busqueda, "entry", nombre, busqueda.Placeholder, $"{n}\"{busqueda.Placeholder}\" = {Escrito(busqueda.Text, false)}{apagado}", lista, fila, false);
                     return;
                 case Picker picker:
                     var elegido = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "-";
@@ -172,7 +148,7 @@ namespace Movil
                         Anotar(indicador, "busy", nombre, null, "(working)", lista, fila, false);
                     return;
                 case WebView web:
-                    var fuente = web.Source is UrlWebViewSource url ? url.Url : web.Source is HtmlWebViewSource html ? "(html) " + Linea(html.Html) : "";
+                    var fuente = (web.Source as UrlWebViewSource)?.Url ?? "";
                     Anotar(web, "web", nombre, fuente, $"{n}{fuente}", lista, fila, false);
                     return;
                 case ZXingScannerView camara:
@@ -190,34 +166,27 @@ namespace Movil
                 case ListView listView:
                     Filas(listView, nombre);
                     return;
-                case CollectionView coleccion:
-                    Filas(coleccion, nombre);
-                    return;
             }
             foreach (var hijo in ((IElementController)elemento).LogicalChildren.ToList())
                 Recorrer(hijo, lista, fila, tocable);
         }
 
-        /// <summary>A list's rows as the platform builds them: one cell (ListView) or view
-        /// (CollectionView) from the item template for each item, with the item as binding context.</summary>
-        void Filas(View vista, string nombre)
+        /// <summary>A list's rows as the platform builds them: the cell its TemplatedItems keeps
+        /// for each item, with the item as binding context.</summary>
+        void Filas(ListView lista, string nombre)
         {
-            var items = Items(vista);
-            Anotar(vista, "list", nombre, nombre, $"{(nombre == null ? "" : nombre + " ")}({items.Count} rows)", null, 0, false);
+            var items = lista.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            Anotar(lista, "list", nombre, nombre, $"{(nombre == null ? "" : nombre + " ")}({items.Count} rows)", null, 0, false);
             for (int i = 0; i < items.Count; i++)
             {
                 var inicio = Elementos.Count;
-                var celda = Celda(vista, i, items[i], out var contenido);
-                var fila = new Elemento { Objeto = items[i], Tipo = "row", Lista = vista, Fila = i + 1, Item = items[i], Celda = celda, Tocable = true };
+                var celda = lista.TemplatedItems[i];
+                var fila = new Elemento { Objeto = items[i], Tipo = "row", Lista = lista, Fila = i + 1, Celda = celda, Tocable = true };
                 Elementos.Add(fila);
-                if (celda is TextCell textCell)
-                {
-                    fila.Texto = string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t)));
-                }
-                else if (contenido != null)
+                if (celda is ViewCell vista)
                 {
                     var antes = texto.Length;
-                    Recorrer(contenido, vista, i + 1, false);
+                    Recorrer(vista.View, lista, i + 1, false);
                     var dentro = Elementos.Skip(inicio + 1).Where(e => e.Texto != null && e.Tipo != "row").ToList();
                     fila.Texto = string.Join(" | ", dentro.Select(e => e.Tipo == "button" ? $"[{e.Texto}]" : Linea(e.Texto)));
                     texto.Length = antes;
@@ -228,71 +197,7 @@ namespace Movil
             }
         }
 
-        static List<object> Items(View vista)
-        {
-            var fuente = vista is ListView lv ? lv.ItemsSource : ((ItemsView)vista).ItemsSource;
-            var items = new List<object>();
-            if (fuente == null)
-                return items;
-            bool grupos = vista is ListView l && l.IsGroupingEnabled || vista is GroupableItemsView g && g.IsGrouped;
-            foreach (var item in fuente)
-            {
-                if (grupos && item is IEnumerable grupo && item is not string)
-                    items.AddRange(grupo.Cast<object>());
-                else
-                    items.Add(item);
-            }
-            return items;
-        }
-
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, View> vistasColeccion = new System.Runtime.CompilerServices.ConditionalWeakTable<object, View>();
-
-        /// <summary>The cell of row i: for a ListView the one its TemplatedItems keeps (the platform's
-        /// own), for a CollectionView a view made once per item from the template.</summary>
-        static Cell Celda(View vista, int i, object item, out Element contenido)
-        {
-            if (vista is ListView lv)
-            {
-                Cell celda;
-                if (lv.IsGroupingEnabled)
-                {
-                    var (g, j) = GrupoEIndice(lv, i);
-                    celda = ((ITemplatedItemsList<Cell>)lv.TemplatedItems).GetGroup(g)[j];
-                }
-                else
-                {
-                    celda = lv.TemplatedItems[i];
-                }
-                contenido = (celda as ViewCell)?.View;
-                return celda;
-            }
-            var coleccion = (ItemsView)vista;
-            contenido = vistasColeccion.GetValue(item, it =>
-            {
-                var plantilla = coleccion.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(it, coleccion) : coleccion.ItemTemplate;
-                var v = plantilla?.CreateContent() as View ?? new Label { Text = it?.ToString() };
-                v.BindingContext = it;
-                v.Parent = coleccion;
-                return v;
-            });
-            return null;
-        }
-
-        public static (int grupo, int indice) GrupoEIndice(ListView lv, int i)
-        {
-            int g = 0;
-            foreach (var grupo in lv.ItemsSource)
-            {
-                var n = ((IEnumerable)grupo).Cast<object>().Count();
-                if (i < n)
-                    return (g, i);
-                i -= n;
-                g++;
-            }
-            throw new ArgumentOutOfRangeException(nameof(i));
-        }
-
-        void Anotar(object objeto, string tipo, string nombre, string textoVisible, string linea, View lista, int fila, bool tocable)
+        void Anotar(object objeto, string tipo, string nombre, string textoVisible, string linea, ListView lista, int fila, bool tocable)
         {
             Elementos.Add(new Elemento { Objeto = objeto, Tipo = tipo, Nombre = nombre, Texto = textoVisible, Lista = lista, Fila = fila, Tocable = tocable });
             texto.AppendLine($"{tipo,-7}{linea}");

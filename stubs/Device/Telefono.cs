@@ -70,7 +70,7 @@ namespace Movil
         }
 
         /// <summary>Switches the phone on and opens the app: the launcher activity's OnCreate (Forms.Init,
-        /// LoadApplication) runs on the UI thread, then OnStart and OnResume; returns once the app is quiet.</summary>
+        /// LoadApplication) runs on the UI thread, then OnStart; returns once the app is quiet.</summary>
         public static Telefono Encender(AjustesTelefono ajustes = null)
         {
             if (encendido != null)
@@ -118,7 +118,6 @@ namespace Movil
                 instrumentacion.CallActivityOnCreate(Actividad, null);
                 Plataforma.OverlayPages = () => PopupNavigation.Instance.PopupStack;
                 instrumentacion.CallActivityOnStart(Actividad);
-                instrumentacion.CallActivityOnResume(Actividad);
             });
             EsperarQuieto();
         }
@@ -179,7 +178,7 @@ namespace Movil
             return true;
         }
 
-        /// <summary>The page on top: popup, else modal, else the navigation page's current page.</summary>
+        /// <summary>The page on top: popup, else the navigation page's current page.</summary>
         public Page PaginaArriba => EnUI(() => Pantalla.PaginaArriba(Plataforma));
 
         /// <summary>A picture of the screen, taken on the UI thread.</summary>
@@ -293,9 +292,6 @@ namespace Movil
                 case Button boton:
                     ((IButtonController)boton).SendClicked();
                     return null;
-                case ImageButton imagen:
-                    ((IButtonController)imagen).SendClicked();
-                    return null;
                 case Switch interruptor:
                     interruptor.IsToggled = !interruptor.IsToggled;
                     return null;
@@ -305,11 +301,7 @@ namespace Movil
                 case Pin pin:
                     pin.SendMarkerClick();
                     return null;
-                case ToolbarItem item:
-                    ((IMenuItemController)item).Activate();
-                    return null;
                 case Entry _:
-                case Editor _:
                     return $"'{nombre}' is a text box: use type";
                 case Picker _:
                     return $"'{nombre}' is a picker: use pick";
@@ -344,30 +336,12 @@ namespace Movil
             return $"'{nombre}' does not react to a tap";
         }
 
-        /// <summary>What the platform does when a row is tapped: a ListView is told the row was tapped
-        /// (ItemTapped, SelectedItem); a CollectionView gets the item selected.</summary>
-        string TocarFila(Elemento fila)
+        /// <summary>What the platform does when a row is tapped: the ListView is told the row was
+        /// tapped (ItemTapped, SelectedItem).</summary>
+        static string TocarFila(Elemento fila)
         {
-            switch (fila.Lista)
-            {
-                case ListView lv:
-                    if (lv.IsGroupingEnabled)
-                    {
-                        var (g, i) = Pantalla.GrupoEIndice(lv, fila.Fila - 1);
-                        lv.NotifyRowTapped(g, i, fila.Celda);
-                    }
-                    else
-                    {
-                        lv.NotifyRowTapped(fila.Fila - 1, fila.Celda);
-                    }
-                    return null;
-                case SelectableItemsView cv:
-                    if (cv.SelectionMode == SelectionMode.None)
-                        return "the list does not select rows";
-                    cv.SelectedItem = fila.Item;
-                    return null;
-            }
-            return "not a list";
+            fila.Lista.NotifyRowTapped(fila.Fila - 1, fila.Celda);
+            return null;
         }
 
         string Escribir(string nombre, string texto)
@@ -396,24 +370,11 @@ namespace Movil
                     hora.Time = momento;
                     vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                     return null;
-                case InputView _:
+                case Entry entry:
                     // As a keyboard: the box gets the focus, the text is typed, Done is pressed, the focus leaves.
                     vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
-                    if (vista is Entry entry)
-                    {
-                        entry.Text = texto;
-                        entry.SendCompleted();
-                    }
-                    else if (vista is Editor editor)
-                    {
-                        editor.Text = texto;
-                        editor.SendCompleted();
-                    }
-                    else if (vista is SearchBar busqueda)
-                    {
-                        busqueda.Text = texto;
-                        busqueda.OnSearchButtonPressed();
-                    }
+                    entry.Text = texto;
+                    entry.SendCompleted();
                     vista.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                     return null;
             }
@@ -474,31 +435,22 @@ namespace Movil
             }
             if (vista == null)
                 return error;
-            if (vista is ListView lv)
-            {
-                foreach (var fila in pantalla.Elementos.Where(e => e.Tipo == "row" && e.Lista == vista))
-                    lv.SendCellAppearing(fila.Celda);
-                return null;
-            }
-            if (vista is ItemsView iv)
-            {
-                iv.SendRemainingItemsThresholdReached();
-                return null;
-            }
-            return "not a list";
+            foreach (var fila in pantalla.Elementos.Where(e => e.Tipo == "row" && e.Lista == vista))
+                vista.SendCellAppearing(fila.Celda);
+            return null;
         }
 
         static ScrollView Desplazable(Element e) => e as ScrollView
             ?? ((IElementController)e)?.LogicalChildren.Select(Desplazable).FirstOrDefault(v => v != null);
 
-        static View BuscarLista(Pantalla pantalla, string nombre, out string error)
+        static ListView BuscarLista(Pantalla pantalla, string nombre, out string error)
         {
             var listas = pantalla.Elementos.Where(e => e.Tipo == "list").ToList();
             error = null;
             if (nombre == null)
             {
                 if (listas.Count == 1)
-                    return (View)listas[0].Objeto;
+                    return (ListView)listas[0].Objeto;
                 error = listas.Count == 0 ? "there is no list on the screen" : "name the list: " + string.Join(", ", listas.Select(l => l.Nombre ?? "?"));
                 return null;
             }
@@ -508,11 +460,11 @@ namespace Movil
                 error = $"no list called '{nombre}'";
                 return null;
             }
-            return (View)lista.Objeto;
+            return (ListView)lista.Objeto;
         }
 
         /// <summary>The hardware back key: the top popup first (it closes unless it keeps the key),
-        /// else the activity (modal page, navigation page; with nothing to pop the app closes).</summary>
+        /// else the activity (the navigation page pops; with nothing to pop the app closes).</summary>
         string Atras()
         {
             var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
@@ -601,7 +553,6 @@ namespace Movil
                         return;
                     if (PopupNavigation.Instance.PopupStack.Count > 0)
                         PopupNavigation.Instance.PopAllAsync();
-                    instrumentacion.CallActivityOnPause(Actividad);
                     instrumentacion.CallActivityOnStop(Actividad);
                     instrumentacion.CallActivityOnDestroy(Actividad);
                 });

@@ -11,54 +11,29 @@ namespace Plugin.Geolocator
     /// </summary>
     public class CrossGeolocator
     {
-        private TaskCompletionSource<Position> siguienteFix = new TaskCompletionSource<Position>(TaskCreationOptions.RunContinuationsAsynchronously);
-        private Position position;
-
         public static CrossGeolocator Current { get; } = new CrossGeolocator();
 
-        public bool IsGeolocationAvailable { get; set; } = true;
+        public bool IsGeolocationAvailable => true;
 
-        public bool IsGeolocationEnabled { get; set; } = true;
+        public bool IsGeolocationEnabled => true;
 
         /// <summary>
-        /// The device's current fix, set by the device; null while it has none.
+        /// The device's fix, set by the device when it starts; null while it has none.
         /// </summary>
-        public Position Position
-        {
-            get => position;
-            set
-            {
-                position = value;
-                if (value != null)
-                {
-                    siguienteFix.TrySetResult(value);
-                }
-                else if (siguienteFix.Task.IsCompleted)
-                {
-                    siguienteFix = new TaskCompletionSource<Position>(TaskCreationOptions.RunContinuationsAsynchronously);
-                }
-            }
-        }
+        public Position Position { get; set; }
 
         /// <summary>
-        /// The current fix; without one, waits for the device to get one until the timeout, and
-        /// then throws <see cref="TimeoutException"/>.
+        /// The fix; without one, the GPS searches until the timeout and then throws
+        /// <see cref="TimeoutException"/>.
         /// </summary>
         public async Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
         {
-            if (position != null)
+            if (Position == null)
             {
-                return position;
-            }
-
-            Task<Position> fix = siguienteFix.Task;
-            Task espera = Task.Delay(timeout ?? Timeout.InfiniteTimeSpan, token ?? CancellationToken.None);
-            if (await Task.WhenAny(fix, espera) != fix)
-            {
-                token?.ThrowIfCancellationRequested();
+                await Task.Delay(timeout ?? Timeout.InfiniteTimeSpan);
                 throw new TimeoutException("No position before the timeout");
             }
-            return await fix;
+            return Position;
         }
     }
 }

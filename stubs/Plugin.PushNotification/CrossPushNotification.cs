@@ -36,16 +36,10 @@ namespace Plugin.PushNotification
         public event EventHandler<PushNotificationDataEventArgs> OnNotificationReceived;
 
         /// <summary>
-        /// The last token the push service gave; null before the first.
-        /// </summary>
-        public string Token { get; private set; }
-
-        /// <summary>
         /// The device calls this when the push service gives the phone a new token.
         /// </summary>
         public void RaiseTokenRefresh(string token)
         {
-            Token = token;
             OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(token));
         }
 

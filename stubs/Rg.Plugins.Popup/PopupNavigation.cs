@@ -24,11 +24,6 @@ namespace Rg.Plugins.Popup.Services
         /// </summary>
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            if (pila.Contains(page))
-            {
-                throw new InvalidOperationException("The page is already in PopupStack");
-            }
-
             pila.Add(page);
             page.Parent = Application.Current?.MainPage;
             page.SendAppearing();

@@ -10,12 +10,6 @@ namespace Rg.Plugins.Popup.Pages
     /// </summary>
     public class PopupPage : ContentPage
     {
-        public PopupPage()
-        {
-            // Half-transparent black behind the popup; XAML may set another colour.
-            BackgroundColor = Color.FromHex("#80000000");
-        }
-
         /// <summary>
         /// How the popup comes in and goes out, as set in XAML; nothing here animates.
         /// </summary>

@@ -21,8 +21,6 @@ namespace Xamarin.Essentials
         public override bool Equals(object obj) => obj is DevicePlatform otra && otra == this;
 
         public override int GetHashCode() => nombre?.GetHashCode() ?? 0;
-
-        public override string ToString() => nombre;
     }
 
     public static class DeviceInfo

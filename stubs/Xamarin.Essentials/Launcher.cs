@@ -10,18 +10,12 @@ namespace Xamarin.Essentials
     public static class Launcher
     {
         /// <summary>
-        /// The device handles each opened link here (shows it, follows it).
+        /// The device handles each opened link here (it tells the person which link opened).
         /// </summary>
         public static event Action<Uri> Opened;
 
-        /// <summary>
-        /// The last link opened; null before the first.
-        /// </summary>
-        public static Uri LastOpenedUri { get; private set; }
-
         public static Task OpenAsync(Uri uri)
         {
-            LastOpenedUri = uri;
             Opened?.Invoke(uri);
             return Task.CompletedTask;
         }

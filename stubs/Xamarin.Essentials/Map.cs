@@ -13,9 +13,9 @@ namespace Xamarin.Essentials
             Longitude = longitude;
         }
 
-        public double Latitude { get; set; }
+        public double Latitude { get; }
 
-        public double Longitude { get; set; }
+        public double Longitude { get; }
     }
 
     public enum NavigationMode
@@ -38,7 +38,7 @@ namespace Xamarin.Essentials
         public static Task OpenAsync(Location location, MapLaunchOptions options)
         {
             string lugar = string.Format(CultureInfo.InvariantCulture, "{0},{1}", location.Latitude, location.Longitude);
-            string nombre = string.IsNullOrEmpty(options?.Name) ? "" : "(" + Uri.EscapeDataString(options.Name) + ")";
+            string nombre = string.IsNullOrEmpty(options.Name) ? "" : "(" + Uri.EscapeDataString(options.Name) + ")";
             return Launcher.OpenAsync(new Uri("geo:" + lugar + "?q=" + lugar + nombre));
         }
     }

@@ -13,19 +13,15 @@ namespace Xamarin.Essentials
 
     /// <summary>
     /// The phone's permissions: what the person has allowed is kept per permission (Granted until
-    /// the device says otherwise), and a request for one not granted is put to the device.
+    /// the device says otherwise); a request answers with that.
     /// </summary>
     public static class Permissions
     {
-        public abstract class BasePermission
+        public class LocationWhenInUse
         {
         }
 
-        public class LocationWhenInUse : BasePermission
-        {
-        }
-
-        public class Camera : BasePermission
+        public class Camera
         {
         }
 
@@ -34,13 +30,7 @@ namespace Xamarin.Essentials
         /// </summary>
         public static IDictionary<Type, PermissionStatus> Status { get; } = new Dictionary<Type, PermissionStatus>();
 
-        /// <summary>
-        /// The device asks the person for the permission and returns the answer; while null, a
-        /// request leaves the status as it is.
-        /// </summary>
-        public static Func<Type, PermissionStatus> Prompt { get; set; }
-
-        public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission
+        public static Task<PermissionStatus> CheckStatusAsync<TPermission>()
         {
             return Task.FromResult(Estado(typeof(TPermission)));
         }
@@ -48,19 +38,14 @@ namespace Xamarin.Essentials
         /// <summary>
         /// As on Android: an explanation is due when the person has denied the permission before.
         /// </summary>
-        public static bool ShouldShowRationale<TPermission>() where TPermission : BasePermission
+        public static bool ShouldShowRationale<TPermission>()
         {
             return Estado(typeof(TPermission)) == PermissionStatus.Denied;
         }
 
-        public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission
+        public static Task<PermissionStatus> RequestAsync<TPermission>()
         {
-            Type tipo = typeof(TPermission);
-            if (Estado(tipo) != PermissionStatus.Granted && Prompt != null)
-            {
-                Status[tipo] = Prompt(tipo);
-            }
-            return Task.FromResult(Estado(tipo));
+            return Task.FromResult(Estado(typeof(TPermission)));
         }
 
         private static PermissionStatus Estado(Type tipo)

@@ -1,6 +1,5 @@
 // Stands in for Xamarin.Forms.Maps' Map (the maps package is not served here).
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 
 namespace Xamarin.Forms.Maps
 {
@@ -11,7 +10,7 @@ namespace Xamarin.Forms.Maps
     {
         public bool IsShowingUser { get; set; }
 
-        public IList<Pin> Pins { get; } = new ObservableCollection<Pin>();
+        public IList<Pin> Pins { get; } = new List<Pin>();
 
         /// <summary>
         /// The region given to the last <see cref="MoveToRegion"/>; null before the first.

@@ -17,41 +17,33 @@ namespace Xamarin.Forms.Maps
         public double Longitude { get; }
     }
 
+    /// <summary>
+    /// How far a region reaches around its centre. Nothing here draws the map, so only the
+    /// centre of a region is kept.
+    /// </summary>
     public struct Distance
     {
-        private Distance(double meters)
-        {
-            Meters = meters;
-        }
-
-        public double Meters { get; }
-
-        public double Kilometers => Meters / 1000;
-
         public static Distance FromKilometers(double kilometers)
         {
-            return new Distance(kilometers * 1000);
+            return new Distance();
         }
     }
 
     /// <summary>
-    /// A region of the map: a centre and the distance shown around it.
+    /// A region of the map, kept by its centre.
     /// </summary>
     public class MapSpan
     {
-        private MapSpan(Position center, Distance radius)
+        private MapSpan(Position center)
         {
             Center = center;
-            Radius = radius;
         }
 
         public Position Center { get; }
 
-        public Distance Radius { get; }
-
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {
-            return new MapSpan(center, radius);
+            return new MapSpan(center);
         }
     }
 }

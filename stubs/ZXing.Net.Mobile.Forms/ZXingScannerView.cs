@@ -1,5 +1,4 @@
 // Stands in for ZXing.Net.Mobile.Forms' ZXingScannerView (the Forms scanner package is not served here).
-using System.Text;
 using Xamarin.Forms;
 
 namespace ZXing.Net.Mobile.Forms
@@ -26,7 +25,7 @@ namespace ZXing.Net.Mobile.Forms
                 return;
             }
 
-            OnScanResult?.Invoke(new Result(text, Encoding.UTF8.GetBytes(text), null, BarcodeFormat.QR_CODE));
+            OnScanResult?.Invoke(new Result(text, null, null, BarcodeFormat.QR_CODE));
         }
     }
 }

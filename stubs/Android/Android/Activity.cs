@@ -10,8 +10,6 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
         public bool MainLauncher { get; set; }
     }
 
@@ -34,8 +32,6 @@ namespace Android.App
 
         protected internal virtual void OnCreate(Bundle savedInstanceState) { }
         protected internal virtual void OnStart() { }
-        protected internal virtual void OnResume() { }
-        protected internal virtual void OnPause() { }
         protected internal virtual void OnStop() { }
         protected internal virtual void OnDestroy() { }
 
@@ -50,8 +46,6 @@ namespace Android.App
     {
         public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.OnCreate(icicle);
         public void CallActivityOnStart(Activity activity) => activity.OnStart();
-        public void CallActivityOnResume(Activity activity) => activity.OnResume();
-        public void CallActivityOnPause(Activity activity) => activity.OnPause();
         public void CallActivityOnStop(Activity activity) => activity.OnStop();
         public void CallActivityOnDestroy(Activity activity) => activity.OnDestroy();
     }
@@ -59,19 +53,12 @@ namespace Android.App
 
 namespace Android.Views
 {
-    public class Window : Java.Lang.Object
+    public class Window
     {
-        WindowManagerLayoutParams atributos = new WindowManagerLayoutParams();
-
-        /// <summary>A copy of the window's layout; assign it back to apply a change.</summary>
-        public WindowManagerLayoutParams Attributes
-        {
-            get => new WindowManagerLayoutParams { ScreenBrightness = atributos.ScreenBrightness };
-            set => atributos = new WindowManagerLayoutParams { ScreenBrightness = value.ScreenBrightness };
-        }
+        public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
     }
 
-    public class WindowManagerLayoutParams : Java.Lang.Object
+    public class WindowManagerLayoutParams
     {
         /// <summary>ScreenBrightness value meaning "the user's preferred brightness".</summary>
         public const float BrightnessOverrideNone = -1f;
@@ -83,7 +70,7 @@ namespace Android.Views
 
 namespace Android.Content.Res
 {
-    public class Resources : Java.Lang.Object
+    public class Resources
     {
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
     }
@@ -91,7 +78,7 @@ namespace Android.Content.Res
 
 namespace Android.Util
 {
-    public class DisplayMetrics : Java.Lang.Object
+    public class DisplayMetrics
     {
         public int WidthPixels { get; set; }
         public int HeightPixels { get; set; }

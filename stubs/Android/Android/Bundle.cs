@@ -1,16 +1,8 @@
-// Stands in for Mono.Android's Android.OS.Bundle: the saved state given to Activity.OnCreate.
-using System.Collections.Generic;
-
+// Stands in for Mono.Android's Android.OS.Bundle: the saved state given to Activity.OnCreate (the
+// device starts the app fresh, with none).
 namespace Android.OS
 {
-    public class Bundle : Java.Lang.Object
+    public class Bundle
     {
-        readonly Dictionary<string, object> valores = new Dictionary<string, object>();
-
-        public void PutString(string key, string value) => valores[key] = value;
-
-        public string GetString(string key) => valores.TryGetValue(key, out var v) ? v as string : null;
-
-        public bool ContainsKey(string key) => valores.ContainsKey(key);
     }
 }

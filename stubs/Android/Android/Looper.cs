@@ -23,8 +23,6 @@ namespace Android.OS
         /// <summary>Called when a message throws; Android would end the app.</summary>
         public event Action<Exception> UnhandledException;
 
-        public Thread Thread => hilo;
-
         public bool IsCurrentThread => Thread.CurrentThread == hilo;
 
         /// <summary>Starts a new main looper on its own thread and returns it once it runs.</summary>

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
@@ -20,24 +19,15 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
-        internal static Activity Activity { get; private set; }
-
         /// <summary>The file that holds Application.Properties, in the activity's FilesDir.</summary>
         internal static string PropertiesFile { get; private set; }
 
         public static void Init(Activity activity, Bundle bundle)
         {
-            var looper = Looper.MainLooper;
-            if (looper == null || !looper.IsCurrentThread)
-                throw new InvalidOperationException("Forms.Init must run on the main looper's thread.");
-
-            Activity = activity;
             Directory.CreateDirectory(activity.FilesDir);
             PropertiesFile = Path.Combine(activity.FilesDir, "PropertyStore.forms");
 
-            Device.PlatformServices = new AndroidPlatformServices(activity, looper);
+            Device.PlatformServices = new AndroidPlatformServices(activity, Looper.MainLooper);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
             DependencyService.Register<IDeserializer, Deserializer>();
@@ -47,7 +37,6 @@ namespace Xamarin.Forms
             foreach (var d in activity.GetType().Assembly.GetCustomAttributesData().Where(d => d.AttributeType == typeof(DependencyAttribute)))
                 foreach (var servicio in ((Type)d.ConstructorArguments[0].Value).GetInterfaces())
                     registrar.MakeGenericMethod(servicio, (Type)d.ConstructorArguments[0].Value).Invoke(null, null);
-            IsInitialized = true;
         }
 
         sealed class AndroidPlatformServices : IPlatformServices
@@ -135,17 +124,8 @@ namespace Xamarin.Forms
                     return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
             }
 
-            public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-            {
-                using (var cliente = new HttpClient())
-                {
-                    var respuesta = await cliente.GetAsync(uri, cancellationToken);
-                    if (!respuesta.IsSuccessStatusCode)
-                        return null;
-                    var memoria = new MemoryStream(await respuesta.Content.ReadAsByteArrayAsync());
-                    return memoria;
-                }
-            }
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
+                throw new NotSupportedException("Nothing here loads images from the web.");
 
             public IIsolatedStorageFile GetUserStoreForApplication() =>
                 throw new NotSupportedException("The app keeps no isolated storage.");
