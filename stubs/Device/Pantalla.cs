@@ -81,7 +81,7 @@ namespace Movil
             {
                 foreach (var campo in tipo.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!typeof(Element).IsAssignableFrom(campo.FieldType) && !typeof(Cell).IsAssignableFrom(campo.FieldType))
+                    if (!typeof(Element).IsAssignableFrom(campo.FieldType))
                         continue;
                     if (campo.GetValue(objeto) is object valor && !nombres.ContainsKey(valor) && !campo.Name.Contains('<'))
                         nombres[valor] = campo.Name;

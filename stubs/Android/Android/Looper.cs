@@ -119,14 +119,14 @@ namespace Android.OS
         /// on the UI thread has finished (timers that are only waiting do not count), or until
         /// <paramref name="basta"/> holds while nothing is queued (e.g. a dialog waits for the person).
         /// Returns false when the time runs out first.</summary>
-        public bool WaitIdle(TimeSpan tiempo, Func<bool> basta = null)
+        public bool WaitIdle(TimeSpan tiempo, Func<bool> basta)
         {
             var limite = DateTime.UtcNow + tiempo;
             lock (cerrojo)
             {
                 while (mensajes.Count > 0 || enCurso > 0)
                 {
-                    if (mensajes.Count == 0 && basta != null && basta())
+                    if (mensajes.Count == 0 && basta())
                         return true;
                     var resto = limite - DateTime.UtcNow;
                     if (resto <= TimeSpan.Zero)

@@ -109,7 +109,8 @@ namespace Xamarin.Forms
                 }
             }
 
-            public Ticker CreateTicker() => new LooperTicker(looper);
+            public Ticker CreateTicker() =>
+                throw new NotSupportedException("The app runs no animations.");
 
             public Color GetNamedColor(string name) => Color.Default;
 
@@ -151,7 +152,7 @@ namespace Xamarin.Forms
                 lock (cerrojo)
                 {
                     IDictionary<string, object> valores = new Dictionary<string, object>();
-                    if (File.Exists(PropertiesFile) && new FileInfo(PropertiesFile).Length > 0)
+                    if (File.Exists(PropertiesFile))
                     {
                         using (var lector = File.OpenRead(PropertiesFile))
                             valores = (IDictionary<string, object>)Serializador().ReadObject(lector);
@@ -174,26 +175,6 @@ namespace Xamarin.Forms
             }
 
             static DataContractSerializer Serializador() => new DataContractSerializer(typeof(Dictionary<string, object>));
-        }
-
-        /// <summary>Animation frames at about 60 per second, delivered on the UI thread.</summary>
-        sealed class LooperTicker : Ticker
-        {
-            readonly Looper looper;
-            Timer timer;
-
-            public LooperTicker(Looper looper) { this.looper = looper; }
-
-            protected override void EnableTimer()
-            {
-                timer = new Timer(_ => looper.Post(() => SendSignals()), null, 16, 16);
-            }
-
-            protected override void DisableTimer()
-            {
-                timer?.Dispose();
-                timer = null;
-            }
         }
     }
 }
