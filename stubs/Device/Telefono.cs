@@ -394,10 +394,10 @@ namespace Movil
                 return $"'{nombre}' is disabled";
             var items = picker.Items.ToList();
             var indice = items.FindIndex(i => string.Equals(i?.Trim(), opcion, StringComparison.CurrentCultureIgnoreCase));
-            if (indice < 0)
-                indice = items.FindIndex(i => i != null && i.IndexOf(opcion, StringComparison.CurrentCultureIgnoreCase) >= 0);
             if (indice < 0 && int.TryParse(opcion, out var n) && n >= 1 && n <= items.Count)
                 indice = n - 1;
+            if (indice < 0)
+                indice = items.FindIndex(i => i != null && i.IndexOf(opcion, StringComparison.CurrentCultureIgnoreCase) >= 0);
             if (indice < 0)
                 return $"'{opcion}' is not one of: {string.Join(" | ", items)}";
             picker.SelectedIndex = indice;
