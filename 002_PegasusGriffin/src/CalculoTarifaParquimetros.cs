@@ -18,37 +18,24 @@ namespace Pegasus.Griffin
 
         public CalculoTarifaParquimetros(TipoContrato tipoContrato, List<DiasEspeciales> diasEspeciales)
         {
-            var validez = tipoContrato.ValidezContratos;
+            // La calculadora solo lee la fecha de validez, los tramos por día y, de los días
+            // especiales, la fecha y el día de la semana que toma
             Contrato = new ParkingMeterContractDto
             {
-                ContractId = tipoContrato.TipoId,
-                Name = tipoContrato.Nombre,
-                Description = tipoContrato.Descripcion,
-                Duration = tipoContrato.Duracion,
-                ContractTypeId = tipoContrato.TipoContratoId,
                 ContractsValidFroms = new List<ParkingMeterValidFromDto>
                 {
                     new ParkingMeterValidFromDto
                     {
-                        ContractId = tipoContrato.TipoId,
-                        ValidFrom = validez.FechaDesde,
-                        Amount = validez.Precio,
-                        SupplementAmount = validez.PrecioSuplemento,
-                        ParkingMeterMinStayMinutes = validez.MinimoTiempoAzul,
-                        ParkingMeterMaxStayMinutes = validez.MaximoTiempoAzul,
-                        ParkingMeterElapsedMinutes = validez.EntreEstanciasTiempoAzul,
-                        ContractWeekdays = validez.DiasSemana
+                        ValidFrom = tipoContrato.ValidezContratos.FechaDesde,
+                        ContractWeekdays = tipoContrato.ValidezContratos.DiasSemana
                     }
                 }
             };
             // Without special days (the request failed) every date keeps its own weekday.
             DiasEspeciales = (diasEspeciales ?? new List<DiasEspeciales>()).Select(x => new DiasEspecialesDto
             {
-                SpecialDateId = x.SpecialDateId,
-                CarParkGroupId = x.CarParkGroupId,
                 SpecialDate = x.SpecialDate,
-                Day = x.Day,
-                DayName = x.DayName
+                Day = x.Day
             }).ToList();
         }
 

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace Pegasus.Griffin
 {
     /// <summary>
-    /// Lays out a plain text as labels. A line starting with "[n]" (n = 1..3) is a heading of
+    /// Lays out a plain text as labels. A line starting with "[n]" (n = 1 or 2) is a heading of
     /// level n; any other non-empty line is a paragraph.
     /// </summary>
     public class EscritorFicheros
@@ -64,7 +64,7 @@ namespace Pegasus.Griffin
                     {
                         Text = linea.Substring(3).Trim(),
                         Style = (Style)Application.Current.Resources["FormLabelStyle"],
-                        FontSize = nivel == 1 ? Constantes.Size16 : nivel == 2 ? Constantes.Size14 : Constantes.Size12,
+                        FontSize = nivel == 1 ? Constantes.Size16 : Constantes.Size14,
                         FontAttributes = FontAttributes.Bold,
                         Margin = Constantes.M_xy_0_10
                     });
@@ -85,11 +85,11 @@ namespace Pegasus.Griffin
         }
 
         /// <summary>
-        /// 1 to 3 for a "[1]".."[3]" marker at the start of the line, 0 otherwise.
+        /// 1 or 2 for a "[1]" or "[2]" marker at the start of the line, 0 otherwise.
         /// </summary>
         private static int NivelTitulo(string linea)
         {
-            if (linea.Length >= 3 && linea[0] == '[' && linea[2] == ']' && linea[1] >= '1' && linea[1] <= '3')
+            if (linea.Length >= 3 && linea[0] == '[' && linea[2] == ']' && linea[1] >= '1' && linea[1] <= '2')
                 return linea[1] - '0';
             return 0;
         }

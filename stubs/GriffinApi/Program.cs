@@ -38,13 +38,13 @@ void Api(string verb, string path, Func<Ctx, object> handler, bool auth = true) 
         return Results.Json(env, Store.Json);
     });
 
-// Token from "Authorization: Bearer", else from tokenId (or token) in the query or a posted form; a clientId beside it must match.
+// Token from "Authorization: Bearer", else from tokenId in the query (the card pages); a clientId beside it must match.
 Client FindClient(Ctx x)
 {
     var auth = x.Http.Request.Headers.Authorization.ToString();
-    var token = auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? auth[7..].Trim() : x.Q("tokenId") ?? x.Q("token") ?? x.Form("tokenId");
+    var token = auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? auth[7..].Trim() : x.Q("tokenId");
     if (token == null || !store.Tokens.TryGetValue(token, out var t) || t.Expires < DateTime.Now) return null;
-    var clientId = x.Q("clientId") ?? x.Form("clientId");
+    var clientId = x.Q("clientId");
     return clientId != null && clientId != t.ClientId.ToString() ? null : store.Clients.FirstOrDefault(c => c.ClientId == t.ClientId);
 }
 
@@ -208,7 +208,7 @@ foreach (var (path, edit) in new[] { ("ClientV2/CreateCardHpp", false), ("Client
             var c = FindClient(x);
             if (c == null) return Page("Your session has expired. Please log in again in the app.");
             Card card = null;
-            if (edit && (card = store.Cards.FirstOrDefault(k => k.ClientId == c.ClientId && k.ClientsCardId.ToString() == (x.Q("cardId") ?? x.Form("cardId")))) == null)
+            if (edit && (card = store.Cards.FirstOrDefault(k => k.ClientId == c.ClientId && k.ClientsCardId.ToString() == x.Q("cardId"))) == null)
                 return Page("The card does not exist.");
             if (x.FormData == null) return Form(card, null);
             var number = new string((x.Form("CardNumber") ?? "").Where(char.IsAsciiDigit).ToArray());
@@ -238,7 +238,7 @@ static IResult Form(Card card, string error) => Page(
     "<form method=\"post\"><p><label>Card number<br><input name=\"CardNumber\" inputmode=\"numeric\" autocomplete=\"cc-number\"></label></p>" +
     "<p><label>Expiry (MM/YY)<br><input name=\"ExpDate\" placeholder=\"MM/YY\"></label></p>" +
     "<p><label>Security code<br><input name=\"Cvv\" inputmode=\"numeric\"></label></p>" +
-    "<p><label>Cardholder<br><input name=\"Name\"></label></p><p><button type=\"submit\">Save card</button></p></form>");
+    "<p><button type=\"submit\">Save card</button></p></form>");
 #endregion
 
 #region Plates and car-park exclusions
@@ -430,7 +430,6 @@ Api("PUT", "ContractV2/Renovation", x =>
     k.AutoRenovation = r.Renovation;
     return null;
 });
-// With Check=true in the query it only checks, and asks to confirm when the pass would start at once.
 Api("PUT", "ContractV2/Multientry", x =>
 {
     var r = x.Body<ContractReq>();
@@ -438,10 +437,7 @@ Api("PUT", "ContractV2/Multientry", x =>
     if (k.Type.ContractTypeId != 1 || k.Cancelled) throw new ApiError(R.FIELD_INCORRECT, "Only a pass that is not cancelled can change its start.");
     if (k.StartDate <= DateTime.Now) throw new ApiError(R.CONTRACT_ENTRY_DATE_ERROR, "The pass has already started.");
     if (r.NewStartDate.Date < DateTime.Today) throw new ApiError(R.CONTRACT_ENTRY_DATE_ERROR, "The new start date has passed.");
-    var (start, end) = PassDates(k.Type, r.NewStartDate);
-    if (x.B("Check") || x.B("CheckOnly") || x.B("OnlyCheck"))
-        return new Env(true, 0, r.NewStartDate.Date == DateTime.Today ? $"The pass will start now, {start:dd/MM/yyyy HH:mm}, and end on {end:dd/MM/yyyy HH:mm}. Do you want to continue?" : null, null);
-    (k.StartDate, k.ExpirationDate) = (start, end);
+    (k.StartDate, k.ExpirationDate) = PassDates(k.Type, r.NewStartDate);
     return null;
 });
 #endregion
@@ -529,15 +525,13 @@ Api("GET", "LocationV2/Zoom", x => store.Seed.Zoom, auth: false);
 Api("GET", "Files/Charger", x =>
 {
     var docs = store.Seed.ChargerDocument;
-    var culture = x.Q("CultureId") ?? x.Client?.CultureId ?? "en-GB";
-    return docs.GetValueOrDefault(culture) ?? docs.FirstOrDefault(d => d.Key[..2] == culture[..Math.Min(2, culture.Length)]).Value ?? docs["en-GB"];
+    return docs.GetValueOrDefault(x.Q("CultureId") ?? "") ?? docs["en-GB"];
 }, auth: false);
 #endregion
 
 #region Charging
 Api("GET", "Charges/Chargers", x => store.Seed.Chargers.Where(d => d.CarParkId == x.I("CarParkId")).ToList());
-Api("GET", "Charges/Charger", x => store.Seed.Chargers.FirstOrDefault(d => d.CarParkId == x.I("CarParkId")
-    && (string.Equals(d.Name, x.Q("Name")?.Trim(), StringComparison.OrdinalIgnoreCase) || string.Equals(d.ShortName, x.Q("Name")?.Trim(), StringComparison.OrdinalIgnoreCase)))
+Api("GET", "Charges/Charger", x => store.Seed.Chargers.FirstOrDefault(d => d.CarParkId == x.I("CarParkId") && d.Name == x.Q("Name"))
     ?? throw new ApiError(R.DEVICE_NOT_FOUND, "There is no charger with this code in this car park."));
 Api("GET", "Charges/Rates", x => (store.Seed.CarParks.FirstOrDefault(p => p.CarParkId == x.I("CarParkId")) ?? throw NotFound("The car park does not exist.")).ChargerRate
     ?? throw new ApiError(R.DEVICE_NOT_FOUND, "This car park has no chargers."));
@@ -546,8 +540,7 @@ Api("GET", "Charges", x =>
     var mine = store.Charges.Where(k => k.ClientId == x.Client.ClientId);
     mine = x.B("OnlyUnfinished") ? mine.Where(k => k.EndDate == null)
         : mine.Where(k => k.StartDate >= x.D("StartDate", DateTime.MinValue) && k.StartDate <= x.D("EndDate", DateTime.MaxValue));
-    var size = x.I("Registers");
-    return mine.OrderByDescending(k => k.StartDate).Skip(x.I("CurrentReg")).Take(size > 0 ? size : int.MaxValue).ToList();
+    return mine.OrderByDescending(k => k.StartDate).Skip(x.I("CurrentReg")).Take(x.I("Registers")).ToList();
 });
 Api("POST", "Charges/Create", x =>
 {
@@ -580,7 +573,6 @@ app.Run();
 /// <summary>One request: its query, its body and the client of its token.</summary>
 public class Ctx(HttpContext http, string body)
 {
-    private static readonly string[] DateFormats = ["yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ss.FFFFFFFK", "yyyy-MM-dd"];
     public HttpContext Http { get; } = http;
     public Client Client { get; set; }
     public IFormCollection FormData { get; set; }
@@ -590,17 +582,17 @@ public class Ctx(HttpContext http, string body)
     public long L(string key) => long.TryParse(Q(key), out var v) ? v : 0;
     public bool B(string key) => bool.TryParse(Q(key), out var v) && v;
     public DateTime D(string key, DateTime fallback) =>
-        DateTime.TryParseExact(Q(key), DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) || DateTime.TryParse(Q(key), out d) ? d : fallback;
+        DateTime.TryParseExact(Q(key), ["yyyy-MM-ddTHH:mm:ss", "yyyy-MM-dd"], CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : fallback;
     public T Body<T>() => string.IsNullOrWhiteSpace(body) ? throw new ApiError(R.FIELD_EMPTY, "The request has no data.") : JsonSerializer.Deserialize<T>(body, Store.Json);
 }
 
 #region Request bodies (the app's request models, by their JSON names)
-public record LoginReq(string Login, string Password, string Platform, string TokenPush);
+public record LoginReq(string Login, string Password, string TokenPush);
 public record RecoverReq(string Email);
 public record LanguageReq(string CultureId);
 public record PassReq(string NewPassword, string OldPassword);
 public record InvoiceReq(List<long> TicketsIds);
-public record FineReq(int FineId, DateTime PaymentTime);
+public record FineReq(int FineId);
 public record ChargeReq(int DeviceId, long ClientsPlateId, int ChargeId);
 public record MeterReq(int ParkingMeterId, int ContractId, DateTime EndTime, long ClientsPlateId, long LastTransitId);
 /// <summary>RegistroRequest (e-mail as Login) and PerfilRequest (e-mail as Email).</summary>

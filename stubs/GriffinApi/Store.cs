@@ -57,7 +57,7 @@ public class Country { public int CountryId { get; set; } public string Name { g
 public class Province { public int ProvinceId { get; set; } public string Name { get; set; } public List<City> Cities { get; set; } }
 public class City { public int CityId { get; set; } public string Name { get; set; } }
 public class Entity { public int AssociatedEntityId { get; set; } public string Name { get; set; } }
-public class Msg { public int MessageId { get; set; } public string Title { get; set; } public string Message { get; set; } public DateTime? StartDisplayDateUTC { get; set; } public DateTime? EndDisplayDateUTC { get; set; } }
+public class Msg { public int MessageId { get; set; } public string Title { get; set; } public string Message { get; set; } public DateTime? StartDisplayDateUTC { get; set; } }
 public class Characteristic { public int CharacteristicId { get; set; } public string Name { get; set; } }
 public class ChargerRate { public decimal Amount { get; set; } public decimal AmountWithTax { get; set; } public string TaxName { get; set; } }
 
@@ -83,7 +83,6 @@ public class CarPark
     public int MotorbikeSpaces { get; set; }
     public string Rate { get; set; }
     public bool UsesEvteren { get; set; }
-    public int Status { get; set; }
     public List<Characteristic> Characteristics { get; set; }
     public decimal PricePerMinute { get; set; }
     public ChargerRate ChargerRate { get; set; }
@@ -104,7 +103,7 @@ public class ContractType
     public List<int> CarParkIds { get; set; }
 }
 
-/// <summary>A street parking meter; its zones are 004's contracts (type 3 blue, 4 fixed, 5 free stay), CarParkGroupId = ParkingMeterId.</summary>
+/// <summary>A street parking meter; its zones are 004's contracts (type 3 blue, 4 fixed, 5 free stay).</summary>
 public class Meter { public int ParkingMeterId { get; set; } public int CountryId { get; set; } public string Name { get; set; } public List<ParkingMeterContractDto> Zones { get; set; } }
 
 /// <summary>A charger (Dispositivo).</summary>
@@ -142,7 +141,6 @@ public class Client
     public int CountryId { get; set; }
     public string StudentId { get; set; }
     public int? UniversityId { get; set; }
-    public int? StudentStatusId { get; set; }
     [JsonIgnore] public string Password { get; set; }
     [JsonIgnore] public bool MustChangePassword { get; set; }
     [JsonIgnore] public string CultureId { get; set; }
@@ -281,7 +279,6 @@ public class Charge
     public string ClientsPlateNumber { get; set; }
     public long ClientsPlateId { get; set; }
     public DateTime? EndDate { get; set; }
-    public string ErrorDescription { get; set; }
     public int MinutesDuration => (int)((EndDate ?? DateTime.Now) - StartDate.Value).TotalMinutes;
     public int Minutes => MinutesDuration;
     public decimal UsedKW => Math.Round(ChargerSpeed * MinutesDuration / 60m, 2);

@@ -40,15 +40,6 @@ namespace Pegasus.Griffin.Views
             set { SetValue(MenuImageProperty, value); }
         }
 
-        /// <summary>
-        /// The page's content under another name, for XAML that sets it as ContentView.
-        /// </summary>
-        public View ContentView
-        {
-            get { return Content; }
-            set { Content = value; }
-        }
-
         #endregion
 
         #region |  CONFIGURAR  |
