@@ -44,7 +44,7 @@ namespace Pegasus.Griffin.ViewModels
         #region Overrides
 
         /// <summary>
-        /// Each plate gets the number of its current card, which the plate list does not carry.
+        /// Each plate gets the number of its current card from the card list.
         /// </summary>
         public override async Task<ViewModelMessage> InicializarDatos()
         {
