@@ -155,7 +155,7 @@ namespace Movil
                     Anotar(camara, "camera", nombre, nombre, $"{n}{(camara.IsScanning ? "scanning (use: scan TEXT)" : "not scanning")}", lista, fila, false);
                     return;
                 case ZXingBarcodeImageView qr:
-                    Anotar(qr, "qr", nombre, qr.BarcodeValue, $"{n}{qr.BarcodeValue}" + (qr.Matrix == null ? "" : $" ({qr.Matrix.Width}x{qr.Matrix.Height} modules)"), lista, fila, false);
+                    Anotar(qr, "qr", nombre, qr.BarcodeValue, $"{n}{qr.BarcodeValue}" + (qr.Matrix == null ? "" : $" ({qr.Matrix.Width}x{qr.Matrix.Height} encoded)"), lista, fila, false);
                     return;
                 case Map mapa:
                     var centro = mapa.VisibleRegion == null ? "" : FormattableString.Invariant($", centred on ({mapa.VisibleRegion.Center.Latitude:0.#####}, {mapa.VisibleRegion.Center.Longitude:0.#####})");
