@@ -10,6 +10,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Maps;
+using Xamarin.Forms.Maps.Android;
 using Xamarin.Forms.Platform.Android;
 using ZXing.Net.Mobile.Forms;
 
@@ -36,6 +37,7 @@ namespace Movil
         public List<Elemento> Elementos { get; } = new List<Elemento>();
         public IReadOnlyList<AlertArguments> Dialogos { get; private set; }
         readonly StringBuilder texto = new StringBuilder();
+        Platform plataforma;
         readonly Dictionary<object, string> nombres = new Dictionary<object, string>(ReferenceEqualityComparer.Instance);
 
         public override string ToString() => texto.ToString();
@@ -47,7 +49,7 @@ namespace Movil
 
         public static Pantalla Tomar(Platform plataforma)
         {
-            var p = new Pantalla { Pagina = PaginaArriba(plataforma), Dialogos = plataforma.Dialogs.ToList() };
+            var p = new Pantalla { Pagina = PaginaArriba(plataforma), Dialogos = plataforma.Dialogs.ToList(), plataforma = plataforma };
             p.Dibujar();
             return p;
         }
@@ -158,10 +160,17 @@ namespace Movil
                     Anotar(qr, "qr", nombre, qr.BarcodeValue, $"{n}{qr.BarcodeValue}" + (qr.Matrix == null ? "" : $" ({qr.Matrix.Width}x{qr.Matrix.Height} encoded)"), lista, fila, false);
                     return;
                 case Map mapa:
-                    var centro = mapa.VisibleRegion == null ? "" : FormattableString.Invariant($", centred on ({mapa.VisibleRegion.Center.Latitude:0.#####}, {mapa.VisibleRegion.Center.Longitude:0.#####})");
+                    var region = mapa.VisibleRegion;
+                    var centro = region == null ? "" : FormattableString.Invariant($", centred on ({region.Center.Latitude:0.#####}, {region.Center.Longitude:0.#####}), radius {region.Radius.Kilometers:0.###} km");
                     Anotar(mapa, "map", nombre, nombre, $"{n}{mapa.Pins.Count} pins{centro}", lista, fila, false);
+                    // The renderer the app registered for the map draws each pin's marker.
+                    var renderizador = Registrar.Registered.GetHandlerForObject<MapRenderer>(mapa, plataforma.Context);
                     foreach (var pin in mapa.Pins)
-                        Anotar(pin, "pin", Nombre(pin), pin.Label, FormattableString.Invariant($"\"{pin.Label}\" ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####})"), lista, fila, true);
+                    {
+                        var icono = renderizador?.MarkerFor(pin).Icon?.Bitmap;
+                        var marcador = icono == null ? "" : $" marker {icono.Width}x{icono.Height}";
+                        Anotar(pin, "pin", Nombre(pin), pin.Label, FormattableString.Invariant($"\"{pin.Label}\" ({pin.Position.Latitude:0.#####}, {pin.Position.Longitude:0.#####}){marcador}"), lista, fila, true);
+                    }
                     return;
                 case ListView listView:
                     Filas(listView, nombre);

@@ -18,32 +18,43 @@ namespace Xamarin.Forms.Maps
     }
 
     /// <summary>
-    /// How far a region reaches around its centre. Nothing here draws the map, so only the
-    /// centre of a region is kept.
+    /// A length on the map.
     /// </summary>
     public struct Distance
     {
+        Distance(double meters)
+        {
+            Meters = meters;
+        }
+
+        public double Meters { get; }
+
+        public double Kilometers => Meters / 1000;
+
         public static Distance FromKilometers(double kilometers)
         {
-            return new Distance();
+            return new Distance(kilometers * 1000);
         }
     }
 
     /// <summary>
-    /// A region of the map, kept by its centre.
+    /// A region of the map: its centre and how far it reaches around it.
     /// </summary>
     public class MapSpan
     {
-        private MapSpan(Position center)
+        private MapSpan(Position center, Distance radius)
         {
             Center = center;
+            Radius = radius;
         }
 
         public Position Center { get; }
 
+        public Distance Radius { get; }
+
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {
-            return new MapSpan(center);
+            return new MapSpan(center, radius);
         }
     }
 }

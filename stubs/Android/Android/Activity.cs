@@ -13,7 +13,7 @@ namespace Android.App
         public bool MainLauncher { get; set; }
     }
 
-    public class Activity : Java.Lang.Object
+    public class Activity : Android.Content.Context
     {
         public Activity()
         {

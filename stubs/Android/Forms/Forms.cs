@@ -1,6 +1,7 @@
 // Stands in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android.dll): Forms.Init gives
 // Xamarin.Forms its platform services (runtime "Android", the main looper as UI thread, timers, named
-// font sizes, the loaded assemblies), the system resources and the store of Application.Properties.
+// font sizes, the loaded assemblies), the system resources, the app's renderers and the store of
+// Application.Properties.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +18,15 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
+    /// <summary>Registers a renderer for a type of element; Forms.Init registers those of the app.</summary>
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
+        {
+        }
+    }
+
     public static class Forms
     {
         /// <summary>The file that holds Application.Properties, in the activity's FilesDir.</summary>
@@ -31,6 +41,7 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
             DependencyService.Register<IDeserializer, Deserializer>();
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             // The app's [assembly: Dependency] services, registered by name so they are found even when the
             // dependency service was first used before this Init (it scans the assemblies only once).
             var registrar = typeof(DependencyService).GetMethods().Single(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 2);

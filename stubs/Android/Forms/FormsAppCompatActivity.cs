@@ -15,7 +15,7 @@ namespace Xamarin.Forms.Platform.Android
 
         protected void LoadApplication(Application application)
         {
-            Platform = new Platform(application, Looper.MainLooper);
+            Platform = new Platform(application, this, Looper.MainLooper);
         }
 
         protected internal override void OnStart()
@@ -51,9 +51,10 @@ namespace Xamarin.Forms.Platform.Android
         readonly Looper looper;
         Page visible;
 
-        internal Platform(Application application, Looper looper)
+        internal Platform(Application application, global::Android.Content.Context context, Looper looper)
         {
             Application = application;
+            Context = context;
             this.looper = looper;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, a) => dialogos.Add(a));
             looper.Idle += Refresh;
@@ -61,6 +62,9 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public Application Application { get; }
+
+        /// <summary>The activity, which renderers are made with.</summary>
+        public global::Android.Content.Context Context { get; }
 
         /// <summary>Pages that other libraries draw above the application (popups), bottom first.</summary>
         public Func<IEnumerable<Page>> OverlayPages { get; set; }

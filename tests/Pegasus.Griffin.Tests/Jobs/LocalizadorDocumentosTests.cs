@@ -18,6 +18,7 @@ namespace Pegasus.Griffin.Tests.Jobs
         public void Localizador_PinesDelServidor_FiltroDeCiudad_FilaYPinCentranElMapa_YServicios()
         {
             var parques = (JArray)Escenario.Llamar("GET", "ParksV2/City")["Data"];
+            var zoom = (int)Escenario.Llamar("GET", "LocationV2/Zoom")["Data"];
             JToken Parque(string nombre) => parques.Single(p => (string)p["Name"] == nombre);
 
             using (var telefono = Escenario.Encender(posicion: "39.47,-0.38"))
@@ -25,9 +26,11 @@ namespace Pegasus.Griffin.Tests.Jobs
                 telefono.Hacer("tap España", "tap Buscar aparcamiento");
                 telefono.EnPagina("Localizador");
                 var pantalla = telefono.Mostrar();
-                Assert.Contains($"Mapa {parques.Count} pins, centred on (39.47, -0.38)", pantalla);
+                Assert.Contains($"Mapa {parques.Count} pins, centred on (39.47, -0.38), radius {zoom} km", pantalla);
+                // Each car park's marker as SuperMarkerPin draws it: wide with the free-space count, square without.
+                Assert.Contains(parques, p => !(bool)p["ReceivesFreeSpaces"]);
                 foreach (var p in parques)
-                    Assert.Contains($"pin    \"{p["Name"]}\"", pantalla);
+                    Assert.Matches($"pin    \"{p["Name"]}\" .* marker {((bool)p["ReceivesFreeSpaces"] ? 160 : 65)}x95", pantalla);
 
                 telefono.Hacer("pick CityPicker Madrid", "row 2");
                 pantalla = telefono.Mostrar();
