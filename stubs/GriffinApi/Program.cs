@@ -1,5 +1,5 @@
 // Stand-in for the Pegasus Griffin back end (the REST server behind URLs.cs / ApiServices), which cannot be had
-// here. Program.cs: every route of /work/coord/CONTRACT.md, answering the envelope {Success, Result, ResultMessage,
+// here. Program.cs: every call of ApiServices (the addresses URLs.cs names), answering the envelope {Success, Result, ResultMessage,
 // Data}, plus the hosted card pages (ClientV2/CreateCardHpp, EditCardHpp). State is in memory (Store.cs).
 // Start: dotnet run --project stubs/GriffinApi --urls http://127.0.0.1:5080
 using System.Globalization;
@@ -129,9 +129,10 @@ Api("PUT", "ClientV2/Language", x =>
     x.Client.CultureId = culture;
     return null;
 });
+// A client without billing data gets an empty record in the client's own country (an empty tax number).
 Api("GET", "ClientV2/Billing", x => x.Client.Billing is { } b
     ? new { b.Name, b.DocumentIdentifier, b.Address, b.PostalCode, City = b.CityId, Province = b.ProvinceId, Region = 0, Country = b.CountryId, b.TradeRegisterNumber }
-    : null);
+    : new { Name = "", DocumentIdentifier = "", Address = "", PostalCode = "", City = 0, Province = 0, Region = 0, Country = x.Client.CountryId, TradeRegisterNumber = "" });
 Api("PUT", "ClientV2/Billing", x =>
 {
     var b = x.Body<Billing>();
@@ -380,7 +381,7 @@ Api("POST", "ContractV2/CheckMultientry", x =>
     var (start, end) = PassDates(t, DateTime.Today);
     var inside = store.Transits.FirstOrDefault(s => s.ClientsPlateId == plate.ClientsPlateId && s.ExitDate == null && t.CarParkIds.Contains(s.Park.CarParkId));
     var msg = $"The pass starts now, {start:dd/MM/yyyy HH:mm}, and ends on {end:dd/MM/yyyy HH:mm}." + (inside != null ? $" {plate.ClientsPlateNumber} is inside {inside.Park.Name}; the pass covers that stay." : "") + " Do you want to continue?";
-    return new Env(true, 0, msg, new { MustBeActivated = true, ActivationDate = start });
+    return new Env(true, 0, msg, null);
 });
 Api("POST", "ContractV2/Buy", x =>
 {

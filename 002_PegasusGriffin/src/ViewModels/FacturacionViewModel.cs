@@ -182,8 +182,7 @@ namespace Pegasus.Griffin.ViewModels
             ApiResponse<FacturacionResponse> response = await ApiServices.ObtenerDatosFacturacion();
             if (response.Success)
             {
-                // A client without billing data gets an empty form.
-                FacturacionResponse = response.Data ?? new FacturacionResponse();
+                FacturacionResponse = response.Data;
 
                 // FacturacionRequest exists only if this call succeeds. InicializarListas and
                 // every other member read it without a null check.

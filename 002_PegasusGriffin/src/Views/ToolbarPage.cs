@@ -51,6 +51,8 @@ namespace Pegasus.Griffin.Views
         public ToolbarPage()
         {
             ControlTemplate = (ControlTemplate)Application.Current.Resources["ToolbarTemplate"];
+            // The account button only with a session, as the side menu reads it.
+            MostrarUsuario = !string.IsNullOrEmpty(VariablesPersistentes.LeerString("TokenCliente"));
             InicializarFormulario();
         }
 

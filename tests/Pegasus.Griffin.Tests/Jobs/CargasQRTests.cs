@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
 {
-    /// <summary>J26 start a charge, J27 the current charge, J28 charge history, J17 QR access codes.</summary>
+    /// <summary>Jobs: start a charge, the current charge, charge history, QR access codes.</summary>
     public class CargasQRTests
     {
         /// <summary>A client with a card and the given plates (the first one is then inside Plaza Mayor, whose chargers are

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
 {
-    /// <summary>J19 multi-entry passes, J20 monthly subscriptions (Madrid: Plaza Mayor, Atocha).</summary>
+    /// <summary>Jobs: multi-entry passes, monthly subscriptions (Madrid: Plaza Mayor, Atocha).</summary>
     public class ContratosTests
     {
         const string Condiciones = "Acepto las condiciones del abono";

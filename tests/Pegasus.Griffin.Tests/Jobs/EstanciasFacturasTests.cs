@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
 {
-    /// <summary>J18 stay history and locking a stay, J21 invoices and resending one, J22 requesting an invoice.</summary>
+    /// <summary>Jobs: stay history and locking a stay, invoices and resending one, requesting an invoice.</summary>
     public class EstanciasFacturasTests
     {
         /// <summary>A client with a card, a plate (the server then records its stays and payments) and billing data, who has

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
 {
-    /// <summary>J1 choose the country on first start, J2 change the language.</summary>
+    /// <summary>Jobs: choose the country on first start, change the language.</summary>
     public class InicioTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
 {
-    /// <summary>J16 find a car park (map, list, services), J29 read the information documents.</summary>
+    /// <summary>Jobs: find a car park (map, list, services), read the information documents.</summary>
     public class LocalizadorDocumentosTests
     {
         static string Centro(JToken p) =>
@@ -29,6 +29,8 @@ namespace Pegasus.Griffin.Tests.Jobs
                 Assert.Contains($"Mapa {parques.Count} pins, centred on (39.47, -0.38), radius {zoom} km", pantalla);
                 // Each car park's marker as SuperMarkerPin draws it: wide with the free-space count, square without.
                 Assert.Contains(parques, p => !(bool)p["ReceivesFreeSpaces"]);
+                // Without a session the header has no account button.
+                Assert.DoesNotContain("icon:f007", pantalla);
                 foreach (var p in parques)
                     Assert.Matches($"pin    \"{p["Name"]}\" .* marker {((bool)p["ReceivesFreeSpaces"] ? 160 : 65)}x95", pantalla);
 

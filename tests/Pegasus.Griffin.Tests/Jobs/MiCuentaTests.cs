@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
 {
-    /// <summary>My account: J9 personal data, J10 billing data, J11 settings, J30 tutorials, J31 rating,
-    /// J32 server message, J33 push notifications.</summary>
+    /// <summary>Jobs of my account: personal data, billing data, settings, tutorials, rating,
+    /// server message, push notifications.</summary>
     public class MiCuentaTests
     {
         static string Cliente(string email) => ((int)Escenario.Llamar("GET", "ClientV2", token: Escenario.Token(email))["Data"]["ClientId"]).ToString();

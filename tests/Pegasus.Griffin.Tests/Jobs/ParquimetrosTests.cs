@@ -11,7 +11,7 @@ using Xunit;
 namespace Pegasus.Griffin.Tests.Jobs
 {
     /// <summary>
-    /// J23 buy a meter ticket, J24 ticket history and extension, J25 pay off a fine (Madrid, Spain).
+    /// Jobs: buy a meter ticket, ticket history and extension, pay off a fine (Madrid, Spain).
     /// Meter prices depend on the weekday and the hour, so figures are checked against 004's own
     /// computation for the same zone, start and end (a start taken before and after the app's own).
     /// </summary>

@@ -3,8 +3,8 @@ using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
 {
-    /// <summary>J3 log in, J4 register, J5 recover, J6 change the password, J7 log out, J8 delete the account,
-    /// J34 the main menu's session check.</summary>
+    /// <summary>Jobs: log in, register, recover, change the password, log out, delete the account,
+    /// the main menu's session check.</summary>
     public class SesionTests
     {
         static void VerAlerta(Movil.Telefono telefono, string texto)

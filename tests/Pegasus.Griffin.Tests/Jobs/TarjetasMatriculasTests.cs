@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
 {
-    /// <summary>J12 payment cards, J13 licence plates, J14 car parks excluded for a plate.</summary>
+    /// <summary>Jobs: payment cards, licence plates, car parks excluded for a plate.</summary>
     public class TarjetasMatriculasTests
     {
         /// <summary>A client with the cards (hosted form) and plates given, made on the server; answers its token.</summary>
