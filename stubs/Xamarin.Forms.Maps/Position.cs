@@ -22,18 +22,16 @@ namespace Xamarin.Forms.Maps
     /// </summary>
     public struct Distance
     {
-        Distance(double meters)
+        Distance(double kilometers)
         {
-            Meters = meters;
+            Kilometers = kilometers;
         }
 
-        public double Meters { get; }
-
-        public double Kilometers => Meters / 1000;
+        public double Kilometers { get; }
 
         public static Distance FromKilometers(double kilometers)
         {
-            return new Distance(kilometers * 1000);
+            return new Distance(kilometers);
         }
     }
 
