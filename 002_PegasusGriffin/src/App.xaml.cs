@@ -71,7 +71,10 @@ namespace Pegasus.Griffin
 			}
 			catch (Exception)
 			{
-
+				// A stored value that can't be used is treated as no usable country.
+				VariablesPersistentes.LimpiarVariables();
+				Task.Run(async () => await VariablesPersistentes.GuardarCambios());
+				MainPage = new NavigationPage(new SeleccionarPais());
 			}
 		}
 

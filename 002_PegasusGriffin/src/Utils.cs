@@ -46,7 +46,7 @@ namespace Pegasus.Griffin
         {
             if (mail != null)
             {
-                var pattern = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+                var pattern = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$";
 
                 Regex regex = new Regex(pattern);
                 if (regex.IsMatch(mail))

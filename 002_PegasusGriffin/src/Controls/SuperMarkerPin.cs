@@ -51,7 +51,8 @@ namespace Pegasus.Griffin.Controls
 
             // The extra rodaltura in the height leaves room below the pointer tip, which sits at y
             // = height.
-            var surface = SKSurface.Create(new SKBitmap(anchoRectangulo, height + rodaltura, SKImageInfo.PlatformColorType, SKAlphaType.Premul).Info);
+            using var bitmap = new SKBitmap(anchoRectangulo, height + rodaltura, SKImageInfo.PlatformColorType, SKAlphaType.Premul);
+            using var surface = SKSurface.Create(bitmap.Info);
             SKCanvas canvas = surface.Canvas;
             canvas.Clear();
             // The fill turns green from 10 free spaces up and yellow below that, including when no

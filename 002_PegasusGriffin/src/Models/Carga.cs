@@ -61,8 +61,8 @@ namespace Pegasus.Griffin.Models
         }
         public bool Finished
         {
-            // Goes by whether FechaFin is null.
-            get { return FechaFin == null; }
+            // Finished once FechaFin is set.
+            get { return FechaFin != null; }
         }
         [JsonProperty(PropertyName = "UsedKW")]
         public decimal Consumo { get; set; }

@@ -338,8 +338,8 @@ namespace Pegasus.Griffin.ReglasValidacion
         public int IdentificadorPais { get; set; }
 
         /// <summary>
-        /// Only a FormatException is caught. A null value or an out-of-range number such as
-        /// "99999999999" throws out of Check.
+        /// A null value, text that is not a number or an out-of-range number such as
+        /// "99999999999" fails the rule.
         /// </summary>
         public bool Check(string valor)
         {
@@ -349,7 +349,7 @@ namespace Pegasus.Griffin.ReglasValidacion
                 int parsed = int.Parse(valor);
                 return parsed > 0;
             }
-            catch (FormatException)
+            catch (Exception)
             {
                 return false;
             }

@@ -89,6 +89,14 @@ namespace Pegasus.Griffin.ViewModels
             ApiResponse<bool> errorCargaResponse = await ApiServices.ObtenerPreferencias(9);
             ApiResponse<bool> entidadAsociadaErrorResponse = await ApiServices.ObtenerPreferencias(12);
 
+            // A failed fetch is reported before any switch is set, so no default is sent over a
+            // stored preference.
+            foreach (var response in new[] { entradaResponse, salidaResponse, publiResponse, parquimetroResponse, multaResponse, emailResponse,
+                inicioCargaResponse, tarjetaResponse, errorRenovacionResponse, finCargaResponse, errorCargaResponse, entidadAsociadaErrorResponse })
+            {
+                if (!response.Success)
+                    return new ViewModelMessage(response);
+            }
 
             // Each assignment goes through the property setter, so loading also sends every loaded
             // value straight back to the server as an update, one request per switch.
@@ -105,8 +113,6 @@ namespace Pegasus.Griffin.ViewModels
             RenovacionError = errorRenovacionResponse.Data;
             MiembroEntidadAsociadaError = entidadAsociadaErrorResponse.Data;
 
-            // The return does not reflect any individual response; the message is always a success
-            // once every call has completed.
             return ViewModelMessage.SuccessMessage(null);
         }
 

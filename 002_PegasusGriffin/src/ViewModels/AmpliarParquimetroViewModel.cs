@@ -248,7 +248,7 @@ namespace Pegasus.Griffin.ViewModels
             {
                 DisplayString += string.Format("{0}min", minutos);
             }
-            if (horas == 0 && minutos == 0)
+            if (horas == 0 && minutos <= 0)
             {
                 DisplayString = "0min";
             }

@@ -14,13 +14,10 @@ namespace Pegasus.Griffin.ViewModels
     /// </summary>
     public class BonosMultientradaViewModel : BaseViewModel
     {
-        public ObservableCollection<Contrato> Contratos;
+        public ObservableCollection<Contrato> Contratos = new ObservableCollection<Contrato>();
         private const int RegsByPage = 10;
         private bool loading;
         private int _paginaActual, _maxPaginas;
-        /// <summary>
-        /// Throws while Contratos is null, that is, before a successful InicializarDatos.
-        /// </summary>
         public bool NoData { get => Contratos.Count == 0; }
 
         public int PaginaActual

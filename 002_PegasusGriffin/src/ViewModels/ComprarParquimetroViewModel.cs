@@ -457,7 +457,7 @@ namespace Pegasus.Griffin.ViewModels
             {
                 tiempo += minutes + "min";
             }
-            if (totalHours == 0 && minutes == 0)
+            if (totalHours == 0 && minutes <= 0)
             {
                 tiempo = "0min";
             }

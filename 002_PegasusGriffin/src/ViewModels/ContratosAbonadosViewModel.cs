@@ -12,7 +12,7 @@ namespace Pegasus.Griffin.ViewModels
     /// </summary>
     public class ContratosAbonadosViewModel : BaseViewModel
     {
-        public ObservableCollection<Contrato> Contratos;
+        public ObservableCollection<Contrato> Contratos = new ObservableCollection<Contrato>();
 
         private int _paginaActual;
         private int _maxPaginas;
@@ -45,8 +45,8 @@ namespace Pegasus.Griffin.ViewModels
 
         public override async Task<ViewModelMessage> InicializarDatos()
         {
-            // First page starts at offset 0; Contratos is only created here on success, so the
-            // other methods assume this ran successfully first.
+            // First page starts at offset 0; Contratos is only replaced here on success, and stays
+            // empty after a failure.
             ApiResponse<ContratosResponse> response = await ApiServices.ObtenerAbonosCliente(0, registrosPorPagina);
 
             if (response.Success)
@@ -94,8 +94,7 @@ namespace Pegasus.Griffin.ViewModels
                 Contratos.Clear();
 
                 // The page number is decremented before the offset is computed, so going back from
-                // page 3 fetches from offset (2-1)*5 = 5; it stays decremented even if the request
-                // fails.
+                // page 3 fetches from offset (2-1)*5 = 5; it is restored if the request fails.
                 ApiResponse<ContratosResponse> response = await ApiServices.ObtenerAbonosCliente((--PaginaActual - 1) * registrosPorPagina, registrosPorPagina); ;
 
                 if (response.Success)
@@ -106,6 +105,8 @@ namespace Pegasus.Griffin.ViewModels
                         Contratos.Add(item);
                     }
                 }
+                else
+                    PaginaActual++;
                 OnPropertyChanged("Contratos");
                 return new ViewModelMessage(response);
             }

@@ -269,13 +269,14 @@ namespace Pegasus.Griffin.ViewModels
         }
 
         /// <summary>
-        /// Both lists are cleared before the request, so a failed call leaves them empty rather
-        /// than holding another country's provinces.
+        /// Both lists and the selection are cleared before the request, so a failed call leaves
+        /// them empty rather than holding another country's provinces.
         /// </summary>
         protected async Task<ViewModelMessage> ObtenerProvincias()
         {
             Provincias.Clear();
             NombresProvincias.Clear();
+            _provincia = -1;
             var response = await ApiServices.ObtenerProvincias(PerfilRequest.Pais);
             if (response.Success)
             {
@@ -309,6 +310,7 @@ namespace Pegasus.Griffin.ViewModels
         {
             Ciudades.Clear();
             NombresCiudades.Clear();
+            _ciudad = -1;
             var response = await ApiServices.ObtenerCiudades(PerfilRequest.Pais, PerfilRequest.Provincia);
             if (response.Success)
             {
@@ -405,6 +407,7 @@ namespace Pegasus.Griffin.ViewModels
                 response = await ObtenerCiudades();
             else
             {
+                Ciudad = -1;
                 Ciudades.Clear();
                 NombresCiudades.Clear();
             }

@@ -176,11 +176,14 @@ namespace Pegasus.Griffin.ViewModels
                 AparcamientosExcluidos.Clear();
 
                 // The pre-decrement changes PaginaActual before the request. From page 3 it
-                // becomes 2, and the offset is (2 - 1) * 5 = 5. Unlike PaginaSiguiente, the number
-                // is not restored if the request fails.
+                // becomes 2, and the offset is (2 - 1) * 5 = 5. As in PaginaSiguiente, a failure
+                // keeps the page the user was on.
                 ApiResponse<AparcamientoExcepcionesResponse> response = await ApiServices.ObtenerExcepcionesDeAparcamientos((--PaginaActual -1) * RegsByPage, RegsByPage);
                 if (!response.Success)
+                {
+                    PaginaActual++;
                     return ViewModelMessage.ErrorMessage(response.ResultMessage, ResponseResults.SERVER_ERROR);
+                }
 
                 foreach (AparcamientoExcluido aparcamientoExcluido in response.Data.Aparcamientos)
                 {

@@ -225,6 +225,7 @@ namespace Pegasus.Griffin.ViewModels
         {
             Provincias.Clear();
             NombresProvincias.Clear();
+            _provinciaFacturacion = -1;
 
             ApiResponse<List<ProvinciaResponse>> response = await ApiServices.ObtenerProvincias(FacturacionRequest.Pais);
             if (response.Success)
@@ -263,6 +264,7 @@ namespace Pegasus.Griffin.ViewModels
         {
             Ciudades.Clear();
             NombresCiudades.Clear();
+            _ciudadFacturacion = -1;
 
             // Uses the province left by ObtenerProvincias, so it must run after it. A cleared
             // province of 0 means ActualizarCiudades never calls this method.
@@ -372,6 +374,7 @@ namespace Pegasus.Griffin.ViewModels
             }
             else
             {
+                CiudadFacturacion = -1;
                 Ciudades.Clear();
                 NombresCiudades.Clear();
             }

@@ -2,6 +2,7 @@ using Pegasus.Griffin.Models;
 using Pegasus.Griffin.Models.ResponseModels;
 using Pegasus.Griffin.Recursos;
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Pegasus.Griffin.ViewModels
@@ -127,8 +128,8 @@ namespace Pegasus.Griffin.ViewModels
                             // entries from the previous session.
                             EliminarMatriculasPersistencia();
                             // Entries are written as QR0/Matricula0, QR1/Matricula1, and so on, in
-                            // the order returned.
-                            foreach (var tarjeta in tarjetasResponse.Data)
+                            // the order returned; a failed plate request leaves none.
+                            foreach (var tarjeta in tarjetasResponse.Data ?? new List<Matricula>())
                             {
                                 VariablesPersistentes.EscribirString("QR" + num.ToString(), tarjeta.CodigoQR);
                                 VariablesPersistentes.EscribirString("Matricula" + num.ToString(), tarjeta.NumeroMatricula);

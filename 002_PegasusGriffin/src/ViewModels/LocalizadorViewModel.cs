@@ -33,13 +33,13 @@ namespace Pegasus.Griffin.ViewModels
             }
         }
         /// <summary>
-        /// Throws when no car park is selected, since Aparcamiento is null then.
+        /// Null when no car park is selected.
         /// </summary>
         public string Nombre
         {
             get
             {
-                return this.Aparcamiento.Nombre;
+                return this.Aparcamiento?.Nombre;
             }
             set
             {
@@ -53,7 +53,7 @@ namespace Pegasus.Griffin.ViewModels
         {
             get
             {
-                return this.Aparcamiento.Descripcion;
+                return this.Aparcamiento?.Descripcion;
             }
             set
             {

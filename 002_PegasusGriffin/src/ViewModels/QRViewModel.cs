@@ -174,9 +174,7 @@ namespace Pegasus.Griffin.ViewModels
             QRView2 = (Matriculas.Count >= 2 ? Matriculas[1].QRView : null);
             QRView3 = (Matriculas.Count >= 3 ? Matriculas[2].QRView : null);
             QRView4 = (Matriculas.Count >= 4 ? Matriculas[3].QRView : null);
-            // Slot five is filled only when exactly five plates exist. With six or more it stays
-            // null, while slots one to four still fill.
-            QRView5 = (Matriculas.Count == 5 ? Matriculas[4].QRView : null);
+            QRView5 = (Matriculas.Count >= 5 ? Matriculas[4].QRView : null);
             // Slot one is selected even when no plate was read. SeleccionarMatricula then does
             // nothing, and NumeroMatricula stays empty.
             QRView1Selected = true;

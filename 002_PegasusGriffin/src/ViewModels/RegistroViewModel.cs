@@ -448,9 +448,9 @@ namespace Pegasus.Griffin.ViewModels
             // check decides the message.
             if (RegistroRequest.IsValid() && !string.IsNullOrEmpty(ConfirmaEmail) && !string.IsNullOrEmpty(ConfirmaContrasena))
             {
-                // Both comparisons are case-sensitive ordinal checks. The confirmations are
-                // trimmed before comparing.
-                if (EmailCliente.Equals(ConfirmaEmail.Trim()) && ContrasenaCliente.Equals(ConfirmaContrasena.Trim()))
+                // Both comparisons are case-sensitive ordinal checks. The e-mail confirmation is
+                // trimmed before comparing, as the e-mail is; the password is compared as typed.
+                if (EmailCliente.Equals(ConfirmaEmail.Trim()) && ContrasenaCliente.Equals(ConfirmaContrasena))
                 {
                     if (AceptarTerminos)
                     {

@@ -47,7 +47,7 @@ namespace Pegasus.Griffin.ViewModels
                     else
                     {
                         // On plate failure the method returns before TarjetasCliente is assigned,
-                        // so it keeps its previous value (null on first load).
+                        // so it keeps its previous value (empty on first load).
                         return new ViewModelMessage(matriculasResponse);
                     }                    
                 }
@@ -145,7 +145,7 @@ namespace Pegasus.Griffin.ViewModels
             return new ViewModelMessage(tarjetasResponse);
         }
 
-        public ObservableCollection<Tarjeta> TarjetasCliente;
+        public ObservableCollection<Tarjeta> TarjetasCliente = new ObservableCollection<Tarjeta>();
         public List<string> NumerosTarjetas;
         public bool HasPlates;
     }

@@ -12,14 +12,11 @@ namespace Pegasus.Griffin.ViewModels
     {
         #region Propiedades
 
-        public List<Transito> Transitos;
+        public List<Transito> Transitos = new List<Transito>();
         DateTime _fechaMinima;
         DateTime _fechaMaxima;
         const int RegsByPage = 6;
 
-        /// <summary>
-        /// Transitos is null until InicializarDatos succeeds, so reading this before then throws.
-        /// </summary>
         public bool NoData { get => Transitos.Count == 0; }
 
         public DateTime FechaMinima
@@ -133,8 +130,7 @@ namespace Pegasus.Griffin.ViewModels
             if (PaginaActual > 1)
             {
                 Transitos.Clear();
-                // The counter is decremented before the request, so a failed request leaves it on
-                // the earlier page with the list empty.
+                // The counter is decremented before the request and restored when it fails.
                 PaginaActual = PaginaActual - 1;
                 var request = await ApiServices.ObtenerTransitos(((PaginaActual - 1) * RegsByPage), _fechaMinima, _fechaMaxima, RegsByPage);
                 if (request.Success)
@@ -146,6 +142,8 @@ namespace Pegasus.Griffin.ViewModels
                     }
                     OnPropertyChanged(nameof(Transitos));
                 }
+                else
+                    PaginaActual = PaginaActual + 1;
                 return new ViewModelMessage(request);
             }
             return ViewModelMessage.SuccessMessage();

@@ -16,11 +16,21 @@ namespace Pegasus.Griffin.Views
 
         protected override async void InicializarFormulario()
         {
-            // The loading popup stays up until the final PopAsync; an exception before it leaves
-            // the popup open.
+            // The loading popup stays up until the final PopAsync, or until a failed load; an
+            // exception before it leaves the popup open.
             await PopupNavigation.Instance.PushAsync(new LoadingPage(""));
 
-            await ViewModel.InicializarDatos();
+            var result = await ViewModel.InicializarDatos();
+            if (!result.Success)
+            {
+                // The loading popup is closed first so the alert is not hidden behind it.
+                await PopupNavigation.Instance.PopAsync();
+                await DisplayAlert(Language.ERROR, result.Message, Language.Aceptar);
+                if (result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                    await CerrarSesion();
+                await Navigation.PopAsync();
+                return;
+            }
 
             // The context is set before InitializeComponent so the bindings resolve against loaded
             // data on first build.

@@ -39,7 +39,7 @@ namespace Pegasus.Griffin.Views
             }
             // This closes the loading popup on both the success and failure paths.
             await PopupNavigation.Instance.PopAsync(true);
-            DependencyService.Get<IBrightnessService>().SetBrightness(1f);
+            if (result.Success) DependencyService.Get<IBrightnessService>().SetBrightness(1f);
         }
         protected void PaginaSiguiente(object sender, EventArgs e) => ViewModel.PaginaSiguiente();
         protected void PaginaAnterior(object sender, EventArgs e) => ViewModel.PaginaAnterior();

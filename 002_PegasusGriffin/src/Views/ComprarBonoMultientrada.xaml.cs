@@ -82,6 +82,8 @@ namespace Pegasus.Griffin.Views
             await PopupNavigation.Instance.PushAsync(loadingScreen, true);
 
             var result = await ViewModel.ComprarContratoPaso1();
+            // Closed before any alert so the alert is not hidden behind it; it comes back for step two.
+            await PopupNavigation.Instance.PopAsync(true);
             bool canBuy = false;
             if (!result.Success)
             {
@@ -102,6 +104,7 @@ namespace Pegasus.Griffin.Views
 
             if (canBuy)
             {
+                await PopupNavigation.Instance.PushAsync(loadingScreen, true);
                 loadingScreen.UpdateMessage(Language.Contrato_ComprarInfo2);
 
                 result = await ViewModel.ComprarContratoPaso2();
@@ -130,7 +133,6 @@ namespace Pegasus.Griffin.Views
             }
             else
             {
-                await PopupNavigation.Instance.PopAsync(true);
                 ComprarBtn.IsEnabled = true;
             }
         }

@@ -43,7 +43,17 @@ namespace Pegasus.Griffin.Views
 
             // Data must be loaded before the BindingContext is set and the XAML is built, so the
             // pickers bind to filled lists.
-            await ViewModel.InicializarDatos();
+            ViewModelMessage result = await ViewModel.InicializarDatos();
+            if (!result.Success)
+            {
+                await DisplayAlert(Recursos.Language.ERROR, result.Message, Recursos.Language.Aceptar);
+                if (result.Code == ResponseResults.TOKEN_INCORRECT)
+                {
+                    await CerrarSesion();
+                }
+                await Navigation.PopAsync();
+                return;
+            }
 
             BindingContext = ViewModel;
             InitializeComponent();

@@ -53,8 +53,7 @@ namespace Pegasus.Griffin.Views
                 await PopupNavigation.Instance.PopAsync();
             }
 
-            // This alert also runs after a failed check has already popped the page.
-            if (tutorial)
+            if (tutorial && response.Success)
             {
                 await DisplayAlert(Language.Informacion, String.Format(Language.Mensaje_TutorialTarjetas2, ModGlobal.PaisActual.FormatearImporte(ModGlobal.PaisActual.ImporteValidacionTarjeta)), Language.Aceptar);
             }

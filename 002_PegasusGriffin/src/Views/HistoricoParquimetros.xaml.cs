@@ -121,7 +121,9 @@ namespace Pegasus.Griffin.Views
         {
             base.OnAppearing();
             SetTitle(Language.Historico_TituloParquimetros);
-            
+            // The detail page sends "Transits" before closing; back here the subscription ends.
+            MessagingCenter.Unsubscribe<Object>(this, "Transits");
+
             // OnAppearing can run again when returning from the detail page, so the header is set
             // again here as well as after loading.
             if (ViewModel != null)

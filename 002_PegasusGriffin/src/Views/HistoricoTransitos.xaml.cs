@@ -274,8 +274,8 @@ namespace Pegasus.Griffin.Views
 
         /// <summary>
         /// Only a stay that is not yet locked asks for confirmation. IsLocked is set to true before
-        /// the server call and is not reset here if the call fails. After success the list is
-        /// reloaded with BuscarTransitos(true) and redrawn.
+        /// the server call and is reset if the call fails, so the lock can be asked again. After
+        /// success the list is reloaded with BuscarTransitos(true) and redrawn.
         /// </summary>
         protected async void BloquearTransito(object sender, EventArgs e)
         {
@@ -306,6 +306,7 @@ namespace Pegasus.Griffin.Views
                             }
                             else
                             {
+                                transito.IsLocked = false;
                                 await DisplayAlert(Language.ERROR, respuesta.Message, Language.Aceptar);
                                 // Here the popup is removed before signing out, so it does not
                                 // stay over the sign-out navigation.

@@ -77,7 +77,7 @@ namespace Pegasus.Griffin.Views
 
             // In tutorial mode, plate creation opens straight after the list loads. The page
             // subscribes before pushing so the list refreshes once the creation page reports back.
-            if (tutorial)
+            if (tutorial && result.Success)
             {
                 //nos suscribimos a la finalizacion de la accion matricula
                 MessagingCenter.Subscribe<object>(this, "Matriculas", OnPlatesChanged);

@@ -60,7 +60,7 @@ namespace Pegasus.Griffin.Views
                 }
             }
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
-            if (tutorial)
+            if (tutorial && result.Success)
             {
                 // Starts the walkthrough by opening card creation. When the page appears again,
                 // UpdateTable continues the walkthrough once a card exists.

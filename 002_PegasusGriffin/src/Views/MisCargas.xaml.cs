@@ -92,6 +92,7 @@ namespace Pegasus.Griffin.Views
             // Unhooked before re-rendering so a stale handler cannot load pages of the previous
             // range, and so it is never attached twice when re-added below.
             ListScroll.Scrolled -= OnLayoutScrolled;
+            Scrolling = false;
 
             foreach (var carga in ViewModel.Cargas)
             {
@@ -154,7 +155,7 @@ namespace Pegasus.Griffin.Views
                     }
 
                     // The flag is cleared only on success, so after a failed fetch it stays set
-                    // and this method does nothing more until a new search replaces the handler.
+                    // and this method does nothing more until a new search clears it.
                     Scrolling = false;
                 }
             }

@@ -154,6 +154,7 @@ namespace Pegasus.Griffin.Views
                     await Navigation.PopAsync();
                 }
             }
+            else if (PopupNavigation.Instance.PopupStack.Count > 0) await PopupNavigation.Instance.PopAsync(true);
         }
 
         protected async void DeviceSelected(object s, EventArgs e)

@@ -80,6 +80,7 @@ namespace Pegasus.Griffin.Tests.App
             Assert.False(registro.IsValid());
 
             Assert.True(new LoginRequest("ana@example.com", "clave1234").IsValid());
+            Assert.True(new LoginRequest("ana@correo.example.info", "clave1234").IsValid());
             Assert.False(new LoginRequest("ana@example.com", "").IsValid());
             Assert.False(new LoginRequest("ana.example.com", "clave1234").IsValid());
         }

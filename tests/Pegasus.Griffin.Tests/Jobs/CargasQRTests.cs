@@ -111,6 +111,12 @@ namespace Pegasus.Griffin.Tests.Jobs
                 telefono.Hacer("tap MIS CARGAS");
                 telefono.EnPagina("MisCargas");
                 Assert.Equal(20, Filas(telefono.Mostrar()));
+                Escenario.Red(false);
+                telefono.Hacer("scroll");
+                Escenario.Red(true);
+                telefono.Hacer($"type Hasta {DateTime.Today:yyyy-MM-dd}");
+                // The person scrolls back up before scrolling to the end again.
+                telefono.EnUI(() => ((Xamarin.Forms.IScrollViewController)telefono.PaginaArriba.FindByName("ListScroll")).SetScrolledPosition(0, 0));
                 telefono.Hacer("scroll");
                 Assert.Equal(21, Filas(telefono.Mostrar()));
 

@@ -54,9 +54,11 @@ namespace Pegasus.Griffin.Tests.Jobs
                 Assert.Contains("2. icon:f540 | Plaza Mayor", telefono.Mostrar());
                 telefono.Hacer("tap outside", $"pick MatriculasPicker {matriculas[0]}", "tap ComprarBtn");
                 Assert.Contains("Debes aceptar las condiciones", telefono.Mostrar());
+                telefono.EnPagina("ComprarBonoMultientrada");
 
                 telefono.Hacer("answer Aceptar", "tap AcceptaCondicionesBtn", "tap ComprarBtn");
                 Assert.Contains("The pass starts now", telefono.Mostrar());
+                telefono.EnPagina("ComprarBonoMultientrada");
                 telefono.Hacer("answer No");
                 Assert.Empty(Contratos(token, 1));
 

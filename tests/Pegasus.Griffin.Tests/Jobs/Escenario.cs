@@ -86,6 +86,10 @@ namespace Pegasus.Griffin.Tests.Jobs
             });
         }
 
+        /// <summary>The phone loses (false) or gets back (true) its connection: the app's server address points at a
+        /// closed loopback port. The next phone started gets the server again.</summary>
+        public static void Red(bool conectada) => ModGlobal.PaisActual.ConnectionString = conectada ? Url : "http://127.0.0.1:9/";
+
         /// <summary>Runs device commands one after another; a command that can't be done fails the test.</summary>
         public static void Hacer(this Telefono telefono, params string[] ordenes)
         {

@@ -1,3 +1,4 @@
+using Xamarin.Forms;
 using Xunit;
 
 namespace Pegasus.Griffin.Tests.Jobs
@@ -26,7 +27,16 @@ namespace Pegasus.Griffin.Tests.Jobs
             {
                 telefono.EnPagina("Principal");
                 Assert.Contains("[Autentificare]", telefono.Mostrar());
+                // Data kept from a country the app no longer offers, with no language: the app asks for the country again.
+                telefono.EnUI(() =>
+                {
+                    Application.Current.Properties["PaisEVTEREN"] = "250";
+                    Application.Current.Properties.Remove("Idioma");
+                    return Application.Current.SavePropertiesAsync();
+                }).Wait();
             }
+            using (var telefono = Escenario.Encender(datos))
+                telefono.EnPagina("SeleccionarPais");
         }
 
         [Fact]

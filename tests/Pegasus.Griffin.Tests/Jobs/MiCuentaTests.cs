@@ -95,7 +95,15 @@ namespace Pegasus.Griffin.Tests.Jobs
 
             using (var telefono = Entrar(email))
             {
-                telefono.Hacer("tap icon:f007", "answer Aceptar", "tap AJUSTES");
+                telefono.Hacer("tap icon:f007", "answer Aceptar");
+                Escenario.Red(false);
+                telefono.Hacer("tap AJUSTES");
+                Assert.Contains("No hay conexión a internet.", telefono.Mostrar());
+                Escenario.Red(true);
+                telefono.Hacer("answer Aceptar");
+                telefono.EnPagina("MenuMiCuenta");
+
+                telefono.Hacer("tap AJUSTES");
                 var pantalla = telefono.Mostrar();
                 Assert.Contains("Salida de un aparcamiento = [ ]", pantalla);
                 Assert.Contains("Recibir ofertas e información comercial = [ ]", pantalla);
@@ -141,6 +149,28 @@ namespace Pegasus.Griffin.Tests.Jobs
                 }
             using (var telefono = Escenario.Encender(datos))
                 telefono.EnPagina("MostrarFicheroPopup");
+        }
+
+        [Fact]
+        public void TutorialDeMatriculas_SinConexion_AvisaYVuelveAlMenu()
+        {
+            var email = Escenario.RegistrarCliente();
+            Escenario.EnviarFormularioTarjeta(Escenario.Token(email), int.Parse(Cliente(email)));
+            using var telefono = Escenario.Encender();
+            telefono.EntrarComo(email);
+            telefono.EnPagina("Tutorial");
+            Escenario.Red(false);
+            telefono.Hacer("tap SÍ");
+            Assert.Contains("No hay conexión a internet.", telefono.Mostrar());
+            Escenario.Red(true);
+            telefono.Hacer("answer Aceptar");
+            telefono.EnPagina("MenuPrincipal");
+
+            // A plate added later from my account redraws only the plate list on screen.
+            telefono.Hacer("tap icon:f007", "tap MATRÍCULAS", "tap AÑADIR MATRÍCULA",
+                "type NumeroEntry M" + Guid.NewGuid().ToString("N")[..6], "pick CardPicker 1", "tap GuardarBtn", "answer Aceptar");
+            telefono.EnPagina("MenuMatriculas");
+            Assert.Empty(telefono.Fallos);
         }
 
         [Fact]

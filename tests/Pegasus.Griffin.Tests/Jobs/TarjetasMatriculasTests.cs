@@ -94,7 +94,14 @@ namespace Pegasus.Griffin.Tests.Jobs
             var token = Cliente(out var email, new[] { "4111111111111111", "5555555555554444" }, (primera, 0));
             using var telefono = EnMiCuenta(email);
 
-            telefono.Hacer("tap MATRÍCULAS", "tap AÑADIR MATRÍCULA", $"type NumeroEntry {otra[..3]} {otra[3..]}", "pick CardPicker 1",
+            telefono.Hacer("tap MATRÍCULAS");
+            Escenario.Red(false);
+            telefono.Hacer("tap AÑADIR MATRÍCULA");
+            Assert.Contains("No hay conexión a internet.", telefono.Mostrar());
+            Escenario.Red(true);
+            telefono.Hacer("answer Aceptar");
+            telefono.EnPagina("MenuMatriculas");
+            telefono.Hacer("tap AÑADIR MATRÍCULA", $"type NumeroEntry {otra[..3]} {otra[3..]}", "pick CardPicker 1",
                 "tap Soy miembro de una entidad asociada", "pick UniPicker Universidad Complutense de Madrid", "tap GuardarBtn");
             Assert.Contains("Elige la entidad asociada e introduce tu número de miembro", telefono.Mostrar());
             telefono.Hacer("answer Aceptar", "type EstudianteEntry UCM-4471", "tap AcceptaCondicionesBtn", "tap GuardarBtn", "answer Aceptar");
