@@ -364,13 +364,13 @@ namespace Pegasus.Griffin.ViewModels
                     Ciudades.Clear();
                     NombresCiudades.Clear();
                 }
+                updating = false;
             }
             // Reassigning the fields through the setters raises the change notifications that
             // ObtenerProvincias and ObtenerCiudades skipped.
             Pais = _pais;
             Provincia = _provincia;
             Ciudad = _ciudad;
-            updating = false;
             return response;
         }
 

@@ -330,6 +330,7 @@ namespace Pegasus.Griffin.ViewModels
                     NombresCiudades.Clear();
                 }
 
+                updating = false;
             }
 
             // Runs even when the method was re-entered. Setting each property to its own backing
@@ -337,7 +338,6 @@ namespace Pegasus.Griffin.ViewModels
             PaisFacturacion = _paisFacturacion;
             ProvinciaFacturacion = _provinciaFacturacion;
             CiudadFacturacion = _ciudadFacturacion;
-            updating = false;
 
             return message;
         }

@@ -198,7 +198,7 @@ namespace Pegasus.Griffin.Views
 
             FormattedString speed = new FormattedString();
             speed.Spans.Add(new Span() { Text = Language.Cargas_Velocidad + ": ", FontFamily = (OnPlatform<string>)Application.Current.Resources["TextFont"], FontSize = Constantes.Size10, FontAttributes = FontAttributes.Bold, TextColor = (Color)Application.Current.Resources["FormTexto1"] });
-            speed.Spans.Add(new Span() { Text = $"{carga.VelocidadFormato} kWh", FontFamily = (OnPlatform<string>)Application.Current.Resources["TextFont"], FontSize = Constantes.Size10, TextColor = (Color)Application.Current.Resources["FormTexto2"] });
+            speed.Spans.Add(new Span() { Text = $"{carga.VelocidadFormato} kW", FontFamily = (OnPlatform<string>)Application.Current.Resources["TextFont"], FontSize = Constantes.Size10, TextColor = (Color)Application.Current.Resources["FormTexto2"] });
 
 
             Label velocidad = new Label()

@@ -88,6 +88,10 @@ namespace Pegasus.Griffin.Views
             if (!result.Success)
             {
                 await DisplayAlert(Language.ERROR, result.Message, Language.Aceptar);
+                if (result.Code == Models.ResponseModels.ResponseResults.TOKEN_INCORRECT)
+                {
+                    await CerrarSesion();
+                }
             }
             else if (!String.IsNullOrEmpty(result.Message))
             {

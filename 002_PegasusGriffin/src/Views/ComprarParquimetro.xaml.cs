@@ -229,6 +229,12 @@ namespace Pegasus.Griffin.Views
       {
         ViewModel.ConfigurarCabecera(Language.Parquimetros_Subtitulo, "\uF540");
       }
+      // Restarts the refresh that OnDisappearing stopped.
+      if (pararTimer)
+      {
+        pararTimer = false;
+        ActualizarHoraMinima();
+      }
     }
 
     protected override void OnDisappearing()

@@ -315,7 +315,7 @@ namespace Pegasus.Griffin.Views
 
             Label lblText5 = new Label()
             {
-                Text = $"{carga.VelocidadFormato:0.00} kWh",
+                Text = $"{carga.VelocidadFormato:0.00} kW",
                 Style = (Style)Application.Current!.Resources["FormTextStyle"],
                 VerticalOptions = LayoutOptions.Center,
                 Margin = Constantes.M_xy_5_2

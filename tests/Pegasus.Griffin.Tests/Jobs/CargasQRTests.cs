@@ -82,7 +82,7 @@ namespace Pegasus.Griffin.Tests.Jobs
                 telefono.EnPagina("CargaActual");
                 var pantalla = telefono.Mostrar();
                 Assert.Contains("label  \"Aparcamiento: Plaza Mayor\"", pantalla);
-                Assert.Contains("label  \"Velocidad: 7,4 kWh\"", pantalla);
+                Assert.Contains("label  \"Velocidad: 7,4 kW\"", pantalla);
                 Assert.Contains("label  \"Capacidad: 22,00 kW\"", pantalla);
 
                 telefono.Hacer("tap Detener", "answer No");
