@@ -4,7 +4,25 @@ using Xamarin.Forms;
 
 namespace Pegasus.Griffin
 {
-	public partial class StringMayusculasConverter : IValueConverter
-	{
+    /// <summary>
+    /// One-way binding converter that turns a bound string into upper case using the binding's
+    /// culture.
+    /// </summary>
+    public class StringMayusculasConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // A null value passes through as null. A value that is not a string throws
+            // InvalidCastException.
+            return ((string)value)?.ToUpper(culture);
+        }
+
+        /// <summary>
+        /// Conversion back is not supported, so only use this in one-way bindings.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
     }
 }
