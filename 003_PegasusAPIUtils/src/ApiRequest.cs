@@ -201,8 +201,7 @@ namespace Pegasus.APIUtils
             {
                 // StatusCode joins the numeric code and the enum name, e.g. 404 becomes "404
                 // NotFound". Any non-2xx reply lands here, and the response body is not read.
-                var exception = new ApiRequestException($"Error código Http: {response.StatusCode.ToString()}") { StatusCode = $"{(int)response.StatusCode} {response.StatusCode.ToString()}" };
-                throw exception;
+                throw new ApiRequestException($"Error código Http: {response.StatusCode.ToString()}") { StatusCode = $"{(int)response.StatusCode} {response.StatusCode.ToString()}" };
             }
         }
     }
