@@ -99,7 +99,7 @@ namespace Pegasus.Griffin.ParkingMeterRates.Services
 
             // Devolvemos el resultado
 
-            var responseDto = new ParkingMeterCalculationResponseDto
+            return new ParkingMeterCalculationResponseDto
             {
                 StartTime = nextPayTime,
                 EndTime = ceroMinutosPago,
@@ -107,8 +107,6 @@ namespace Pegasus.Griffin.ParkingMeterRates.Services
                 PaidMinutes = Minutes,
                 TotalMinutes = TotalMinutes
             };
-
-            return responseDto;
         }
 
         /// <summary>
@@ -277,7 +275,7 @@ namespace Pegasus.Griffin.ParkingMeterRates.Services
                 var range = slot.ContractsSlotRanges[iRango];
                 if (range.TopMinutes == -1)
                 {
-                    costs += range.Amount * (Decimal)(minutes - calculated);
+                    costs += range.Amount * (minutes - calculated);
                     calculated = minutes;
                     break;
                 }
@@ -292,7 +290,7 @@ namespace Pegasus.Griffin.ParkingMeterRates.Services
                 // tier's rate.
                 Int32 quantity = range.TopMinutes - calculated;
                 quantity = quantity > minutes - calculated ? minutes - calculated : quantity;
-                costs += range.Amount * (Decimal)quantity;
+                costs += range.Amount * quantity;
                 calculated += quantity;
                 iRango++;
             }
