@@ -409,10 +409,7 @@ namespace Pegasus.Griffin
         public static Thickness M_all_0_0_0_0 => new Thickness(0, 0, 0, 0);
         public static Thickness M_all_20_0_20_20 => new Thickness(Padding * Scale, 0, Padding * Scale, Padding * Scale);
         public static Thickness M_all_20_20_20_10 => new Thickness(Padding * Scale, Padding * Scale, Padding * Scale, 10 * Scale);
-        /// <summary>
-        /// The top value is 40, not the 45 in the name.
-        /// </summary>
-        public static Thickness M_all_20_45_20_15 => new Thickness(Padding * Scale, 40 * Scale, Padding * Scale, 15 * Scale);
+        public static Thickness M_all_20_40_20_15 => new Thickness(Padding * Scale, 40 * Scale, Padding * Scale, 15 * Scale);
         public static Thickness M_all_10min_0_10_10min => new Thickness(-10 * Scale, 0, 10 * Scale, -10 * Scale);
         public static Thickness M_all_10min_0_10min_10min => new Thickness(-10 * Scale, 0, -10 * Scale, -10 * Scale);
         public static Thickness M_all_10_10min_10min_0 => new Thickness(10 * Scale, -10 * Scale, -10 * Scale, 0);
@@ -429,10 +426,6 @@ namespace Pegasus.Griffin
         public static Thickness M_all_0_0_15_0 => new Thickness(0, 0, 15 * Scale, 0);
         public static Thickness M_all_0_40_0_0 => new Thickness(0, 40 * Scale, 0, 0);
         public static Thickness M_all_0_0_0_10 => new Thickness(0, 0, 0, 10 * Scale);
-        /// <summary>
-        /// Only the bottom is set, to -5. Left, top and right are 0, whatever the name says.
-        /// </summary>
-        public static Thickness M_all_5_10min_5_5min => new Thickness(0, 0, 0, -5 * Scale);
         public static Thickness M_all_0_0_0_5min => new Thickness(0, 0, 0, -5 * Scale);
         public static Thickness M_all_0_5min_0_0 => new Thickness(0, -5 * Scale, 0, 0);
         /// <summary>
@@ -454,14 +447,8 @@ namespace Pegasus.Griffin
         public static Thickness M_all_10_15_10_0 => new Thickness(10 * Scale, 15 * Scale, 10 * Scale, 0);
         public static Thickness M_all_10_25_10_0 => new Thickness(10 * Scale, 25 * Scale, 10 * Scale, 0);
         public static Thickness M_all_15_5_0_0 => new Thickness(15 * Scale, 5 * Scale, 0, 0);
-        /// <summary>
-        /// The bottom is 0, not the 5 in the name.
-        /// </summary>
-        public static Thickness M_all_10_5_0_5 => new Thickness(10 * Scale, 5 * Scale, 0, 0);
-        /// <summary>
-        /// The bottom is 5, not the 0 in the name.
-        /// </summary>
-        public static Thickness M_all_10_5_0_0 => new Thickness(10 * Scale, 5 * Scale, 0, 5 * Scale);
+        public static Thickness M_all_10_5_0_0 => new Thickness(10 * Scale, 5 * Scale, 0, 0);
+        public static Thickness M_all_10_5_0_5 => new Thickness(10 * Scale, 5 * Scale, 0, 5 * Scale);
         public static Thickness M_all_20_0_0_0 => new Thickness(Padding * Scale, 0, 0, 0);
         public static Thickness M_all_10_0_0_0 => new Thickness(10 * Scale, 0, 0, 0);
         public static Thickness M_all_5_0_0_0 => new Thickness(5 * Scale, 0, 0, 0);

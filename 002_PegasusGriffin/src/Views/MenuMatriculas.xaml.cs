@@ -158,7 +158,7 @@ namespace Pegasus.Griffin.Views
                 Text = matricula.NumeroMatricula,
                 Style = (Style)Application.Current.Resources["MenuLabelStyle"],
                 FontSize = Constantes.Size14,
-                Margin = Constantes.M_all_10_5_0_0,
+                Margin = Constantes.M_all_10_5_0_5,
             };
 
             Label cardNoLabel = new Label
@@ -174,7 +174,7 @@ namespace Pegasus.Griffin.Views
                 Text =  matricula.NombreDescuentoFormato,
                 Style = (Style)Application.Current.Resources["MenuLabelStyle"],
                 FontSize = Constantes.Size14,
-                Margin = Constantes.M_all_10_5_0_0,
+                Margin = Constantes.M_all_10_5_0_5,
             };
 
 
