@@ -60,17 +60,8 @@ namespace Pegasus.Griffin
         /// </summary>
         public bool IsActive => FechaSalida == null;
 
-        /// <summary>
-        /// The page sets it before asking the server, so a second tap does not lock again.
-        /// </summary>
-        public bool IsLocked
-        {
-            get { return Bloqueado; }
-            set { Bloqueado = value; }
-        }
+        public string LockedIcon => Bloqueado ? Constantes.ICONO_BLOQUEADO : Constantes.ICONO_DESBLOQUEADO;
 
-        public string LockedIcon => IsLocked ? Constantes.ICONO_BLOQUEADO : Constantes.ICONO_DESBLOQUEADO;
-
-        public Color LockedColor => IsLocked ? (Color)Application.Current.Resources["MenuRojo"] : (Color)Application.Current.Resources["MenuIcono"];
+        public Color LockedColor => Bloqueado ? (Color)Application.Current.Resources["MenuRojo"] : (Color)Application.Current.Resources["MenuIcono"];
     }
 }

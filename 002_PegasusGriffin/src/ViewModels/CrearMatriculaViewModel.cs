@@ -19,15 +19,7 @@ namespace Pegasus.Griffin.ViewModels
 
         private MatriculaRequest MatriculaRequest = new MatriculaRequest();
 
-        public List<Tarjeta> Tarjetas { get; private set; }
-
-        /// <summary>
-        /// The page hands in the cards under this name.
-        /// </summary>
-        public List<Tarjeta> tarjetas
-        {
-            set { Tarjetas = value; }
-        }
+        public List<Tarjeta> Tarjetas { get; set; }
 
         /// <summary>
         /// Ordered by Name once InicializarDatos succeeds.

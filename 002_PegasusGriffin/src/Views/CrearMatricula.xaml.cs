@@ -21,7 +21,7 @@ namespace Pegasus.Griffin.Views
         private bool SemaforoRojo = true;
         public CrearMatricula(List<Tarjeta> tarjetas, long tarjetaId = -1, bool tutorial = false)
         {
-            ViewModel.tarjetas = tarjetas;
+            ViewModel.Tarjetas = tarjetas;
 
             if (tarjetaId != -1)
             {

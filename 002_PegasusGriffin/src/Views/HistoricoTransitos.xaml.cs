@@ -273,7 +273,7 @@ namespace Pegasus.Griffin.Views
         }
 
         /// <summary>
-        /// Only a stay that is not yet locked asks for confirmation. IsLocked is set to true before
+        /// Only a stay that is not yet locked asks for confirmation. Bloqueado is set to true before
         /// the server call and is reset if the call fails, so the lock can be asked again. After
         /// success the list is reloaded with BuscarTransitos(true) and redrawn.
         /// </summary>
@@ -284,14 +284,14 @@ namespace Pegasus.Griffin.Views
                 var transito = ViewModel.Transitos.FirstOrDefault(x => x.Id == il.IndexId);
                 if (transito != null)
                 {
-                    if (!transito.IsLocked)
+                    if (!transito.Bloqueado)
                     {
                         if (await DisplayAlert(Language.Atencion, Language.Mensaje_BloquearConfirmacion,
                             Language.Historico_Bloquear, Language.Cancelar))
                         {
                             // The local flag is set before the request, so repeated taps during
                             // the call do not start a second lock.
-                            transito.IsLocked = true;
+                            transito.Bloqueado = true;
                             await PopupNavigation.Instance.PushAsync(new LoadingPage());
                             var respuesta = await ViewModel.BloquearTransito(transito.Id);
                             if (respuesta.Success)
@@ -306,7 +306,7 @@ namespace Pegasus.Griffin.Views
                             }
                             else
                             {
-                                transito.IsLocked = false;
+                                transito.Bloqueado = false;
                                 await DisplayAlert(Language.ERROR, respuesta.Message, Language.Aceptar);
                                 // Here the popup is removed before signing out, so it does not
                                 // stay over the sign-out navigation.
