@@ -74,20 +74,20 @@ namespace Pegasus.Griffin.ViewModels
 
             // Requests run one after another, each awaited before the next. The numeric id of each
             // preference must match the id used by the matching update method below (1 to 12).
-            ApiResponse<bool> entradaResponse = await ApiServices.ObtenerPreferencias(1);
-            ApiResponse<bool> salidaResponse = await ApiServices.ObtenerPreferencias(2);
-            ApiResponse<bool> publiResponse = await ApiServices.ObtenerPreferencias(3);
-            ApiResponse<bool> parquimetroResponse = await ApiServices.ObtenerPreferencias(4);
-            ApiResponse<bool> multaResponse = await ApiServices.ObtenerPreferencias(5);
-            ApiResponse<bool> emailResponse = await ApiServices.ObtenerPreferencias(6);
-            ApiResponse<bool> inicioCargaResponse = await ApiServices.ObtenerPreferencias(7);
+            ApiResponse<bool> entradaResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.Entrada);
+            ApiResponse<bool> salidaResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.Salida);
+            ApiResponse<bool> publiResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.Publicidad);
+            ApiResponse<bool> parquimetroResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.FinParquimetro);
+            ApiResponse<bool> multaResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.Multa);
+            ApiResponse<bool> emailResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.PorEmail);
+            ApiResponse<bool> inicioCargaResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.InicioCarga);
             // Ids 10 and 11 are fetched before 8 and 9. No step depends on this order, because the
             // values are only assigned once all twelve responses are back.
-            ApiResponse<bool> tarjetaResponse = await ApiServices.ObtenerPreferencias(10);
-            ApiResponse<bool> errorRenovacionResponse = await ApiServices.ObtenerPreferencias(11);
-            ApiResponse<bool> finCargaResponse = await ApiServices.ObtenerPreferencias(8);
-            ApiResponse<bool> errorCargaResponse = await ApiServices.ObtenerPreferencias(9);
-            ApiResponse<bool> entidadAsociadaErrorResponse = await ApiServices.ObtenerPreferencias(12);
+            ApiResponse<bool> tarjetaResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.TarjetaCaducada);
+            ApiResponse<bool> errorRenovacionResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.ErrorRenovacion);
+            ApiResponse<bool> finCargaResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.FinCarga);
+            ApiResponse<bool> errorCargaResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.ErrorCarga);
+            ApiResponse<bool> entidadAsociadaErrorResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.ErrorMiembroEntidadAsociada);
 
             // A failed fetch is reported before any switch is set, so no default is sent over a
             // stored preference.
@@ -123,63 +123,63 @@ namespace Pegasus.Griffin.ViewModels
         /// </summary>
         public async void SolicitarPublicidad()
         {
-            await ApiServices.ActualizarPreferencias(Publicidad, 3);
+            await ApiServices.ActualizarPreferencias(Publicidad, (int)Preferencias.Publicidad);
         }
 
         public async void CambiarEntrada()
         {
-            await ApiServices.ActualizarPreferencias(Entrada, 1);
+            await ApiServices.ActualizarPreferencias(Entrada, (int)Preferencias.Entrada);
         }
 
         public async void CambiarSalida()
         {
-            await ApiServices.ActualizarPreferencias(Salida, 2);
+            await ApiServices.ActualizarPreferencias(Salida, (int)Preferencias.Salida);
         }
 
         public async void CambiarFinParquimetro()
         {
-            await ApiServices.ActualizarPreferencias(FinParquimetro, 4);
+            await ApiServices.ActualizarPreferencias(FinParquimetro, (int)Preferencias.FinParquimetro);
         }
 
         public async void CambiarMulta()
         {
-            await ApiServices.ActualizarPreferencias(Multa, 5);
+            await ApiServices.ActualizarPreferencias(Multa, (int)Preferencias.Multa);
         }
 
         public async void FacturasPorEmail()
         {
-            await ApiServices.ActualizarPreferencias(PorEmail, 6);
+            await ApiServices.ActualizarPreferencias(PorEmail, (int)Preferencias.PorEmail);
         }
 
         public async void IniciarCarga()
         {
-            await ApiServices.ActualizarPreferencias(InicioCarga, 7);
+            await ApiServices.ActualizarPreferencias(InicioCarga, (int)Preferencias.InicioCarga);
         }
 
         public async void FinalizarCarga()
         {
-            await ApiServices.ActualizarPreferencias(FinCarga, 8);
+            await ApiServices.ActualizarPreferencias(FinCarga, (int)Preferencias.FinCarga);
         }
 
         public async void ErrorDeCarga()
         {
-            await ApiServices.ActualizarPreferencias(ErrorCarga, 9);
+            await ApiServices.ActualizarPreferencias(ErrorCarga, (int)Preferencias.ErrorCarga);
         }
 
         public async void CaducidadTarjeta()
         {
-            await ApiServices.ActualizarPreferencias(TarjetaCaducada, 10);
+            await ApiServices.ActualizarPreferencias(TarjetaCaducada, (int)Preferencias.TarjetaCaducada);
         }
 
         public async void ErrorRenovacion()
         {
-            await ApiServices.ActualizarPreferencias(RenovacionError, 11);
+            await ApiServices.ActualizarPreferencias(RenovacionError, (int)Preferencias.ErrorRenovacion);
         }
 
         public async void ErrorMiembroEntidadAsociada()
         {
             // Id 12 is shared with the load of MiembroEntidadAsociadaError in InicializarDatos.
-            await ApiServices.ActualizarPreferencias(MiembroEntidadAsociadaError, 12);
+            await ApiServices.ActualizarPreferencias(MiembroEntidadAsociadaError, (int)Preferencias.ErrorMiembroEntidadAsociada);
         }
 
         #endregion

@@ -224,12 +224,12 @@ namespace Pegasus.Griffin.ViewModels
                 PerfilResponse = response.Data;
 
                 // The stored preferences fill the marketing consent that AceptarPublicidad reads.
-                var temp = await ApiServices.ObtenerPreferencias(3);
-                if (temp.Success)
+                var publicidadResponse = await ApiServices.ObtenerPreferencias((int)Preferencias.Publicidad);
+                if (publicidadResponse.Success)
                 {
                     PerfilRequest = new PerfilRequest(PerfilResponse.Nombre, PerfilResponse.Apellido, PerfilResponse.NIF,
                         PerfilResponse.Email, PerfilResponse.FechaNacimiento, PerfilResponse.Telefono, PerfilResponse.CodigoPostal,
-                        PerfilResponse.Pais, PerfilResponse.Provincia, PerfilResponse.Ciudad, temp.Data);
+                        PerfilResponse.Pais, PerfilResponse.Provincia, PerfilResponse.Ciudad, publicidadResponse.Data);
                     Ciudades = new List<int>();
                     Provincias = new List<int>();
                     Paises = new List<int>();
@@ -238,7 +238,7 @@ namespace Pegasus.Griffin.ViewModels
                     NombresPaises = new ObservableCollection<String>();
                 }
 
-                return new ViewModelMessage(temp);
+                return new ViewModelMessage(publicidadResponse);
             }
             else
                 return new ViewModelMessage(response);

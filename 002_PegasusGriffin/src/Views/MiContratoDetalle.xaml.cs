@@ -24,7 +24,7 @@ namespace Pegasus.Griffin.Views
             SubTitulo = subTitulo;
             SemaforoRojo = false;
             // Contract type 1 gets one glyph; every other type gets the other.
-            Icono = (contrato.Tipo.TipoContratoId == 1 ? "\uF073" : "\uF328");
+            Icono = (contrato.Tipo.TipoContratoId == Constantes.TipoContratoMultientrada ? "\uF073" : "\uF328");
         }
 
         protected override async void InicializarFormulario()

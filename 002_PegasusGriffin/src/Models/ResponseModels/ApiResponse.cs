@@ -49,7 +49,7 @@ namespace Pegasus.Griffin.Models.ResponseModels
         {
             return new ApiResponse {
                 Success = true,
-                Result = 0,
+                Result = (int)ResponseResults.SUCCESS,
                 ResultMessage = message
             };
         }

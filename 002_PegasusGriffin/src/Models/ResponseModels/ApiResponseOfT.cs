@@ -17,7 +17,7 @@ namespace Pegasus.Griffin.Models.ResponseModels
             {
                 Success = true,
                 Data = data,
-                Result = 0,
+                Result = (int)ResponseResults.SUCCESS,
                 ResultMessage = ""
             };
         }
