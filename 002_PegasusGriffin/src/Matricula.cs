@@ -146,7 +146,7 @@ namespace Pegasus.Griffin
         {
             // The encoded bitmap is 200 by 200 while the view asks for 400 by 400, so the image is
             // scaled up on screen.
-            ZXingBarcodeImageView qrView = new ZXingBarcodeImageView
+            return new ZXingBarcodeImageView
             {
                 BarcodeFormat = BarcodeFormat.QR_CODE,
                 BarcodeOptions = new QrCodeEncodingOptions
@@ -160,7 +160,6 @@ namespace Pegasus.Griffin
                 WidthRequest = Constantes.Height400,
                 HeightRequest = Constantes.Height400
             };
-            return qrView;
         }
         /// <summary>
         /// Lists and pickers show the plate number.

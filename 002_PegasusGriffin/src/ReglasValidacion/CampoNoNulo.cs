@@ -442,7 +442,7 @@ namespace Pegasus.Griffin.ReglasValidacion
         public bool Check(string valor)
         {
             // An empty string passes. A null string throws.
-            foreach (char car in (string)valor)
+            foreach (char car in valor)
             {
                 // The match is case-sensitive; List.Contains scans the whole list for each
                 // character.

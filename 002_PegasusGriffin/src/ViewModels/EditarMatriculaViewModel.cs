@@ -147,8 +147,7 @@ namespace Pegasus.Griffin.ViewModels
 
                 if (response2.Success)
                 {
-                    var temp = new ObservableCollection<Models.Entidades.EntidadAsociada>(response2.Data.OrderBy(x => x.Name));
-                    EntidadesAsociadas = temp;
+                    EntidadesAsociadas = new ObservableCollection<Models.Entidades.EntidadAsociada>(response2.Data.OrderBy(x => x.Name));
 
                     var entidad = EntidadesAsociadas.Where(x => x.AssociatedEntityId == MatriculaRequest.EntidadAsociadaId).FirstOrDefault();
 

@@ -32,7 +32,7 @@ namespace Pegasus.Griffin.ViewModels
         public override async Task<ViewModelMessage> InicializarDatos()
         {
             // Each call appends another CampoNoNulo rule to the same list.
-            _correo.Validaciones.Add(new CampoNoNulo() as IReglaValidacion<string>);
+            _correo.Validaciones.Add(new CampoNoNulo());
             await Task.Delay(0);
 
             return ViewModelMessage.SuccessMessage();
