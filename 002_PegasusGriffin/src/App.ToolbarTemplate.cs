@@ -93,7 +93,7 @@ namespace Pegasus.Griffin
 
 			grid.Children.Add(label1);
 
-			Label newMenu = new Label
+			Label user = new Label
 			{
 				Text = "\uF007",
 				Style = Application.Current.Resources["FormIconStyle"] as Style,
@@ -102,18 +102,18 @@ namespace Pegasus.Griffin
 				VerticalOptions = LayoutOptions.Center,
 				Margin = Constantes.M_5
 			};
-			Grid.SetColumn(newMenu, 3);
-			Grid.SetRow(newMenu, 0);
+			Grid.SetColumn(user, 3);
+			Grid.SetRow(user, 0);
 
 			// Hiding the user button does not collapse column 3, because that column has a fixed
 			// width.
-			newMenu.SetBinding(Label.IsVisibleProperty, CreateTemplateBinding("MostrarUsuario"));
+			user.SetBinding(Label.IsVisibleProperty, CreateTemplateBinding("MostrarUsuario"));
 
 			TapGestureRecognizer user_tapped = new TapGestureRecognizer();
 			user_tapped.Tapped += OnUserButtonPressed;
-			newMenu.GestureRecognizers.Add(user_tapped);
+			user.GestureRecognizers.Add(user_tapped);
 
-			grid.Children.Add(newMenu);
+			grid.Children.Add(user);
 
 			Label menu = new Label
 			{

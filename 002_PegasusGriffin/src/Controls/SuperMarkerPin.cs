@@ -118,7 +118,7 @@ namespace Pegasus.Griffin.Controls
 
             // Height of the badge body without the pointer. It is also the side of the left square
             // that holds the "P".
-            var wajas = height - rodaltura;
+            var ladoCuadrado = height - rodaltura;
 
             var paint2 = new SKPaint
             {
@@ -131,12 +131,12 @@ namespace Pegasus.Griffin.Controls
             using (var paint = paint2)
             {
                 var path = new SKPath();
-                // This square is inset by strokeEsquinas on every side of the wajas x wajas area
+                // This square is inset by strokeEsquinas on every side of the ladoCuadrado x ladoCuadrado area
                 // at the left, so the outer colour shows around it.
                 path.MoveTo(strokeEsquinas, strokeEsquinas);
-                path.LineTo(strokeEsquinas, wajas - strokeEsquinas);
-                path.LineTo(wajas - strokeEsquinas, wajas - strokeEsquinas);
-                path.LineTo(wajas - strokeEsquinas, strokeEsquinas);
+                path.LineTo(strokeEsquinas, ladoCuadrado - strokeEsquinas);
+                path.LineTo(ladoCuadrado - strokeEsquinas, ladoCuadrado - strokeEsquinas);
+                path.LineTo(ladoCuadrado - strokeEsquinas, strokeEsquinas);
                 path.LineTo(strokeEsquinas, strokeEsquinas);
                 path.Close();
                 canvas.DrawPath(path, paint);
@@ -153,8 +153,8 @@ namespace Pegasus.Griffin.Controls
 
                 // DrawText places text by its baseline. Subtracting the measured bounds' MidX and
                 // MidY centres the glyph on the middle of the square.
-                float xText = wajas / 2 - size.MidX;
-                float yText = wajas / 2 - size.MidY;
+                float xText = ladoCuadrado / 2 - size.MidX;
+                float yText = ladoCuadrado / 2 - size.MidY;
 
 
                 canvas.DrawText("P", xText, yText, paint);
@@ -177,7 +177,7 @@ namespace Pegasus.Griffin.Controls
                     // Centres the count in the strip to the right of the square. Off iOS that is
                     // (160 - 65) / 2 = 47 with integer division, plus 65, so x = 112 before the
                     // bounds correction.
-                    float xText = (anchoRectangulo - wajas) / 2 - size.MidX + wajas;
+                    float xText = (anchoRectangulo - ladoCuadrado) / 2 - size.MidX + ladoCuadrado;
                     float yText = (height - rodaltura) / 2 - size.MidY;
 
 

@@ -112,16 +112,16 @@ namespace Pegasus.Griffin.ViewModels
                         VariablesPersistentes.EscribirString("Idioma", LoginResponse.Idioma);
                     }
                     
-                    // matriculasResponse holds the card list from ObtenerTarjetas. Plates are
+                    // tarjetasResponse holds the card list from ObtenerTarjetas. Plates are
                     // fetched only when there is at least one card.
-                    var matriculasResponse = await ApiServices.ObtenerTarjetas();
+                    var tarjetasResponse = await ApiServices.ObtenerTarjetas();
 
-                    if (matriculasResponse.Success)
+                    if (tarjetasResponse.Success)
                     {
-                        if (matriculasResponse.Data != null && matriculasResponse.Data.Count > 0)
+                        if (tarjetasResponse.Data != null && tarjetasResponse.Data.Count > 0)
                         {
                             VariablesPersistentes.EscribirBooleano("TieneTarjetas", true);
-                            var tarjetasResponse = await ApiServices.ObtenerMatriculas();
+                            var matriculasResponse = await ApiServices.ObtenerMatriculas();
 
                             var num = 0;
                             // Old entries are cleared first so that a shorter list leaves no
@@ -129,10 +129,10 @@ namespace Pegasus.Griffin.ViewModels
                             EliminarMatriculasPersistencia();
                             // Entries are written as QR0/Matricula0, QR1/Matricula1, and so on, in
                             // the order returned; a failed plate request leaves none.
-                            foreach (var tarjeta in tarjetasResponse.Data ?? new List<Matricula>())
+                            foreach (var matricula in matriculasResponse.Data ?? new List<Matricula>())
                             {
-                                VariablesPersistentes.EscribirString("QR" + num.ToString(), tarjeta.CodigoQR);
-                                VariablesPersistentes.EscribirString("Matricula" + num.ToString(), tarjeta.NumeroMatricula);
+                                VariablesPersistentes.EscribirString("QR" + num.ToString(), matricula.CodigoQR);
+                                VariablesPersistentes.EscribirString("Matricula" + num.ToString(), matricula.NumeroMatricula);
                                 num++;
                             }
                         }

@@ -21,9 +21,9 @@ namespace Pegasus.Griffin.ViewModels
         /// <summary>
         /// Copies the given list into a new collection; a null list throws.
         /// </summary>
-        public void InicializarLista(List<AparcamientoSimplificado> a)
+        public void InicializarLista(List<AparcamientoSimplificado> aparcamientos)
         {
-            Aparcamientos = new ObservableCollection<AparcamientoSimplificado>(a);
+            Aparcamientos = new ObservableCollection<AparcamientoSimplificado>(aparcamientos);
 
         }
     }

@@ -90,14 +90,14 @@ namespace Pegasus.Griffin.ViewModels
             PaginaActual = 1;
             // The car park is remembered so that paging keeps querying the same car park.
             currentPark = carParkId;
-            var request = await ApiServices.ObtenerAbonosMensuales(carParkId, 0, RegsByPage);
-            if (request.Success)
+            var response = await ApiServices.ObtenerAbonosMensuales(carParkId, 0, RegsByPage);
+            if (response.Success)
             {
-                MaxPaginas = request.Data.Paginas;
+                MaxPaginas = response.Data.Paginas;
                 // The list is cleared only after a successful response. On failure the previous
                 // car park's results remain.
                 Contratos.Clear();
-                foreach (var item in request.Data.Contratos)
+                foreach (var item in response.Data.Contratos)
                 {
                     Contratos.Add(item);
                 }
@@ -105,7 +105,7 @@ namespace Pegasus.Griffin.ViewModels
                 OnPropertyChanged(nameof(NoData));
             }
 
-            return new ViewModelMessage(request);
+            return new ViewModelMessage(response);
         }
 
         int currentPark = 0;
@@ -116,18 +116,18 @@ namespace Pegasus.Griffin.ViewModels
             {
                 Contratos.Clear();
                 // Page 2 requests offset 6. The counter advances only after a successful response.
-                var request = await ApiServices.ObtenerAbonosMensuales(currentPark, PaginaActual * RegsByPage, RegsByPage);
-                if (request.Success)
+                var response = await ApiServices.ObtenerAbonosMensuales(currentPark, PaginaActual * RegsByPage, RegsByPage);
+                if (response.Success)
                 {
-                    MaxPaginas = request.Data.Paginas;
+                    MaxPaginas = response.Data.Paginas;
                     PaginaActual = PaginaActual + 1;
-                    foreach (var item in request.Data.Contratos)
+                    foreach (var item in response.Data.Contratos)
                     {
                         Contratos.Add(item);
                     }
                     OnPropertyChanged(nameof(Contratos));
                 }
-                return new ViewModelMessage(request);
+                return new ViewModelMessage(response);
             }
             return ViewModelMessage.SuccessMessage();
         }
@@ -140,17 +140,17 @@ namespace Pegasus.Griffin.ViewModels
                 // The counter goes back before the request and stays back even if the request
                 // fails.
                 PaginaActual = PaginaActual - 1;
-                var request = await ApiServices.ObtenerAbonosMensuales(currentPark, (PaginaActual - 1) * RegsByPage, RegsByPage);
-                if (request.Success)
+                var response = await ApiServices.ObtenerAbonosMensuales(currentPark, (PaginaActual - 1) * RegsByPage, RegsByPage);
+                if (response.Success)
                 {
-                    MaxPaginas = request.Data.Paginas;
-                    foreach (var item in request.Data.Contratos)
+                    MaxPaginas = response.Data.Paginas;
+                    foreach (var item in response.Data.Contratos)
                     {
                         Contratos.Add(item);
                     }
                     OnPropertyChanged(nameof(Contratos));
                 }
-                return new ViewModelMessage(request);
+                return new ViewModelMessage(response);
             }
             return ViewModelMessage.SuccessMessage();
         }

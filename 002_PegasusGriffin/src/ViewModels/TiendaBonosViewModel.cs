@@ -107,14 +107,14 @@ namespace Pegasus.Griffin.ViewModels
             PaginaActual = 1;
             currentPark = carParkId;
             Loading = true;
-            var request = await ApiServices.ObtenerBonosMultientrada(carParkId, 0, RegsByPage);
-            if (request.Success)
+            var response = await ApiServices.ObtenerBonosMultientrada(carParkId, 0, RegsByPage);
+            if (response.Success)
             {
-                MaxPaginas = request.Data.Paginas;
+                MaxPaginas = response.Data.Paginas;
                 // With one page or fewer, no further loads are offered.
                 CanLoadMore = PaginaActual < MaxPaginas;
                 Contratos.Clear();
-                foreach (var item in request.Data.Contratos)
+                foreach (var item in response.Data.Contratos)
                 {
                     Contratos.Add(item);
                 }
@@ -123,7 +123,7 @@ namespace Pegasus.Griffin.ViewModels
             }
             // Loading is reset whether or not the request succeeds.
             Loading = false;
-            return new ViewModelMessage(request);
+            return new ViewModelMessage(response);
         }
 
         public ICommand LoadMore { get; set; }
@@ -148,19 +148,19 @@ namespace Pegasus.Griffin.ViewModels
             {
                 // Nothing is cleared here. Each page is appended, so after two pages the list
                 // holds up to 20 items.
-                var request = await ApiServices.ObtenerBonosMultientrada(currentPark, PaginaActual * RegsByPage, RegsByPage);
-                if (request.Success)
+                var response = await ApiServices.ObtenerBonosMultientrada(currentPark, PaginaActual * RegsByPage, RegsByPage);
+                if (response.Success)
                 {
-                    MaxPaginas = request.Data.Paginas;
+                    MaxPaginas = response.Data.Paginas;
                     PaginaActual = PaginaActual + 1;
                     CanLoadMore = PaginaActual < MaxPaginas;
-                    foreach (var item in request.Data.Contratos)
+                    foreach (var item in response.Data.Contratos)
                     {
                         Contratos.Add(item);
                     }
                     OnPropertyChanged(nameof(Contratos));
                 }
-                return new ViewModelMessage(request);
+                return new ViewModelMessage(response);
             }
             return ViewModelMessage.SuccessMessage();
         }

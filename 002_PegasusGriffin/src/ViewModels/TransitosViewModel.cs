@@ -60,15 +60,15 @@ namespace Pegasus.Griffin.ViewModels
             _fechaMaxima = DateTime.Now;
             _fechaMinima = DateTime.Now.AddDays(-30);
 
-            var request = await ApiServices.ObtenerTransitos(0, _fechaMinima, _fechaMaxima, RegsByPage);
+            var response = await ApiServices.ObtenerTransitos(0, _fechaMinima, _fechaMaxima, RegsByPage);
 
-            if (request.Success)
+            if (response.Success)
             {
-                Paginas = request.Data.MaxPaginas;
-                Transitos = request.Data.Transitos;
+                Paginas = response.Data.MaxPaginas;
+                Transitos = response.Data.Transitos;
             }
 
-            return new ViewModelMessage(request);
+            return new ViewModelMessage(response);
         }
 
         #endregion
@@ -80,16 +80,16 @@ namespace Pegasus.Griffin.ViewModels
             Transitos.Clear();
             // The server takes a record offset, not a page number. Page 3 with six per page gives
             // offset 12. With paginaActual false the search restarts at offset 0 and page 1.
-            var request = await ApiServices.ObtenerTransitos(paginaActual ? ((PaginaActual - 1) * RegsByPage) : 0, _fechaMinima, _fechaMaxima, RegsByPage);
+            var response = await ApiServices.ObtenerTransitos(paginaActual ? ((PaginaActual - 1) * RegsByPage) : 0, _fechaMinima, _fechaMaxima, RegsByPage);
 
-            if (request.Success)
+            if (response.Success)
             {
-                Paginas = request.Data.MaxPaginas;
+                Paginas = response.Data.MaxPaginas;
                 if (!paginaActual)
                 {
                     PaginaActual = 1;
                 }
-                foreach (var item in request.Data.Transitos)
+                foreach (var item in response.Data.Transitos)
                 {
                     Transitos.Add(item);
                 }
@@ -97,7 +97,7 @@ namespace Pegasus.Griffin.ViewModels
                 OnPropertyChanged(nameof(NoData));
             }
 
-            return new ViewModelMessage(request);
+            return new ViewModelMessage(response);
         }
 
         public async Task<ViewModelMessage> PaginaSiguiente()
@@ -107,20 +107,20 @@ namespace Pegasus.Griffin.ViewModels
                 Transitos.Clear();
                 // The offset uses the current page before it is incremented, so moving from page 2
                 // requests offset 12, which is page 3.
-                var request = await ApiServices.ObtenerTransitos(PaginaActual * RegsByPage, _fechaMinima, _fechaMaxima, RegsByPage);
-                if (request.Success)
+                var response = await ApiServices.ObtenerTransitos(PaginaActual * RegsByPage, _fechaMinima, _fechaMaxima, RegsByPage);
+                if (response.Success)
                 {
-                    Paginas = request.Data.MaxPaginas;
+                    Paginas = response.Data.MaxPaginas;
                     // The page counter moves only on success, so a failed request leaves the
                     // counter unchanged and the list empty.
                     PaginaActual = PaginaActual + 1;
-                    foreach (var transito in request.Data.Transitos)
+                    foreach (var transito in response.Data.Transitos)
                     {
                         Transitos.Add(transito);
                     }
                     OnPropertyChanged(nameof(Transitos));
                 }
-                return new ViewModelMessage(request);
+                return new ViewModelMessage(response);
             }
             return ViewModelMessage.SuccessMessage();
         }
@@ -132,11 +132,11 @@ namespace Pegasus.Griffin.ViewModels
                 Transitos.Clear();
                 // The counter is decremented before the request and restored when it fails.
                 PaginaActual = PaginaActual - 1;
-                var request = await ApiServices.ObtenerTransitos(((PaginaActual - 1) * RegsByPage), _fechaMinima, _fechaMaxima, RegsByPage);
-                if (request.Success)
+                var response = await ApiServices.ObtenerTransitos(((PaginaActual - 1) * RegsByPage), _fechaMinima, _fechaMaxima, RegsByPage);
+                if (response.Success)
                 {
-                    Paginas = request.Data.MaxPaginas;
-                    foreach (var transito in request.Data.Transitos)
+                    Paginas = response.Data.MaxPaginas;
+                    foreach (var transito in response.Data.Transitos)
                     {
                         Transitos.Add(transito);
                     }
@@ -144,7 +144,7 @@ namespace Pegasus.Griffin.ViewModels
                 }
                 else
                     PaginaActual = PaginaActual + 1;
-                return new ViewModelMessage(request);
+                return new ViewModelMessage(response);
             }
             return ViewModelMessage.SuccessMessage();
         }

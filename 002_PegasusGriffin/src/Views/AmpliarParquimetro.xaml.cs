@@ -18,7 +18,7 @@ namespace Pegasus.Griffin.Views
         AmpliarParquimetroViewModel ViewModel;
 
         //Solucionar problema multiple header
-        bool semaforoRojo = false;
+        bool semaforoVerde = false;
         /// <summary>
         /// The view model is built here, but BindingContext and InitializeComponent wait until
         /// InicializarDatos succeeds, so EndDatePicker, EndTimePicker and ComprarBtn are null until
@@ -27,15 +27,15 @@ namespace Pegasus.Griffin.Views
         public AmpliarParquimetro ( TransitoParquimetro t )
 		{
             ViewModel = new AmpliarParquimetroViewModel( t );
-            semaforoRojo = true;
+            semaforoVerde = true;
 		}
 
         protected override async void InicializarFormulario()
         {
             await PopupNavigation.Instance.PushAsync(new LoadingPage(""));
             // Called from the base constructor: polls every 40 ms until this page's constructor
-            // has set the view model and semaforoRojo.
-            while( !semaforoRojo ) //Solucionar problema multiple header
+            // has set the view model and semaforoVerde.
+            while( !semaforoVerde ) //Solucionar problema multiple header
             {
                 await Task.Delay( 40 );
             }

@@ -94,7 +94,7 @@ namespace Pegasus.Griffin.Views
                 // card, line, card.
                 bool primero = false;
 
-                foreach (var serverList in charges)
+                foreach (var charge in charges)
                 {
                     if (primero)
                     {
@@ -109,7 +109,7 @@ namespace Pegasus.Griffin.Views
                         );
                     }
 
-                    ChargesView.Children.Add(serverList);
+                    ChargesView.Children.Add(charge);
                     primero = true;
                 }
             }
@@ -188,13 +188,13 @@ namespace Pegasus.Griffin.Views
             inicio.Spans.Add(new Span() { Text = (carga.FechaInicio == null ? Language.NuevaCarga_NoIniciada : ((DateTime)carga.FechaInicio).ToString("dd/MM/yyyy HH:mm")), FontFamily = (OnPlatform<string>)Application.Current.Resources["TextFont"], FontSize = Constantes.Size10, TextColor = (Color)Application.Current.Resources["FormTexto2"] });
 
 
-            Label pSalida = new Label()
+            Label fechaInicio = new Label()
             {
                 FormattedText = inicio,
                 VerticalOptions = LayoutOptions.Center
             };
 
-            container.Children.Add(pSalida, 0, 3, 3, 4);
+            container.Children.Add(fechaInicio, 0, 3, 3, 4);
 
             FormattedString speed = new FormattedString();
             speed.Spans.Add(new Span() { Text = Language.Cargas_Velocidad + ": ", FontFamily = (OnPlatform<string>)Application.Current.Resources["TextFont"], FontSize = Constantes.Size10, FontAttributes = FontAttributes.Bold, TextColor = (Color)Application.Current.Resources["FormTexto1"] });

@@ -134,9 +134,9 @@ namespace Pegasus.Griffin.Views
         {
             // Confirmation is asked before the selected item is read; if the answer is no, the
             // selection is kept.
-            var message = await DisplayAlert(Language.Atencion, Language.Mensaje_EliminarExcepcion, Language.Si, Language.No);
+            var confirmed = await DisplayAlert(Language.Atencion, Language.Mensaje_EliminarExcepcion, Language.Si, Language.No);
 
-            if (message)
+            if (confirmed)
             {
                 object objSelected = ParksView.SelectedItem;
 

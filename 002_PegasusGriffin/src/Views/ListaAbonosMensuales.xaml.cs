@@ -85,13 +85,13 @@ namespace Pegasus.Griffin.Views
 
             if (picker != null)
             {
-                var selectedIndex = picker.SelectedItem as AparcamientoSimplificado;
+                var selectedItem = picker.SelectedItem as AparcamientoSimplificado;
 
-                if (selectedIndex != null)
+                if (selectedItem != null)
                 {
                     // Runs only when the picked item is an AparcamientoSimplificado, so a cleared
                     // picker does not trigger a search.
-                    await ViewModel.BuscarContratos(selectedIndex.Id);
+                    await ViewModel.BuscarContratos(selectedItem.Id);
                 }
             }
         }

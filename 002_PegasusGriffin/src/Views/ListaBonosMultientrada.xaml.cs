@@ -76,12 +76,12 @@ namespace Pegasus.Griffin.Views
 
             if (picker != null)
             {
-                var selectedIndex = picker.SelectedItem as AparcamientoSimplificado;
+                var selectedItem = picker.SelectedItem as AparcamientoSimplificado;
 
-                if (selectedIndex != null)
+                if (selectedItem != null)
                 {
                     // The view model's Loading flag shows the activity indicator meanwhile.
-                    await ViewModel.BuscarContratos(selectedIndex.Id);
+                    await ViewModel.BuscarContratos(selectedItem.Id);
                 }
             }
         }

@@ -120,11 +120,11 @@ namespace Pegasus.Griffin.Views
         {
             // The recognizer sits on the title Label inside UserButton, so this casts to Label and
             // only that label is disabled.
-            var myStacklayout = sender as Xamarin.Forms.Label;
+            var myLabel = sender as Xamarin.Forms.Label;
 
-            if (myStacklayout != null)
+            if (myLabel != null)
             {
-                myStacklayout.IsEnabled = false;
+                myLabel.IsEnabled = false;
                 // Popping to root first leaves the account page directly above the root page.
                 await Navigation.PopToRootAsync();
                 await Navigation.PushAsync(new MenuMiCuenta());
@@ -133,7 +133,7 @@ namespace Pegasus.Griffin.Views
                 {
                     await PopupNavigation.Instance.PopAsync(true);
                 }
-                myStacklayout.IsEnabled = true;
+                myLabel.IsEnabled = true;
             }
         }
 

@@ -182,7 +182,7 @@ namespace Pegasus.Griffin.Views
 
             // IndexId carries the plate Id so the tap handlers can find the plate in
             // MatriculasCliente without keeping a reference to it.
-            IndexLabel del1 = new IndexLabel
+            IndexLabel iconEdit = new IndexLabel
             {
                 Text = "\uf303",
                 Style = (Style)Application.Current.Resources["MenuIconStyle"],
@@ -196,7 +196,7 @@ namespace Pegasus.Griffin.Views
 
             var viewMatriculaEditar = new TapGestureRecognizer();
             viewMatriculaEditar.Tapped += MatriculaItemClicked;
-            del1.GestureRecognizers.Add(viewMatriculaEditar);
+            iconEdit.GestureRecognizers.Add(viewMatriculaEditar);
 
             // The three status labels share cell (2,0). Each is visible only for its own
             // EstadoMiembroEntidadAsociada value, so at most one shows, and none shows for any
@@ -280,8 +280,8 @@ namespace Pegasus.Griffin.Views
             acc.Children.Add(cardNoLabel, 2, 1);
             acc.Children.Add(discountLabel, 1, 2);
             Grid.SetColumnSpan(discountLabel, 2);
-            acc.Children.Add(del1, 3, 0);
-            Grid.SetRowSpan(del1, 3);
+            acc.Children.Add(iconEdit, 3, 0);
+            Grid.SetRowSpan(iconEdit, 3);
 
             StackLayout watchLayout = new StackLayout
             {
@@ -358,11 +358,11 @@ namespace Pegasus.Griffin.Views
         /// </summary>
         public void MatriculaItemClicked(object sender, EventArgs e)
         {
-            IndexLabel del = sender as IndexLabel;
-            if (del != null)
+            IndexLabel iconEdit = sender as IndexLabel;
+            if (iconEdit != null)
             {
                 // If no plate has this Id, nothing is opened and nothing is subscribed.
-                Matricula ma = ViewModel.MatriculasCliente.FirstOrDefault(x => x.Id == del.IndexId);
+                Matricula ma = ViewModel.MatriculasCliente.FirstOrDefault(x => x.Id == iconEdit.IndexId);
                 if (ma != null)
                 {
                     Navigation.PushAsync(new EditarMatricula(ma));

@@ -37,13 +37,13 @@ namespace Pegasus.Griffin.Views
 
         protected void Seleccionar(object sender, EventArgs e)
         {
-            var SeleccionarPais = PaisesList.SelectedItem as PaisEVTEREN;
-            if (SeleccionarPais != null)
+            var paisSeleccionado = PaisesList.SelectedItem as PaisEVTEREN;
+            if (paisSeleccionado != null)
             {
                 // Clearing the selection lets the same country be picked again; that raises
                 // ItemSelected once more with a null item, which the check above ignores.
                 PaisesList.SelectedItem = null;
-                ViewModel.SeleccionarPais(SeleccionarPais);
+                ViewModel.SeleccionarPais(paisSeleccionado);
 
                 Navigation.PushAsync(new Principal());
             }
