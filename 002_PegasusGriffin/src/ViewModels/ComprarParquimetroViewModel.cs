@@ -113,7 +113,12 @@ namespace Pegasus.Griffin.ViewModels
                         }
                     }
                 }
-                OnPropertyChanged("FechaSeleccionada");
+                // Only zone 3 shows the date picker; a hidden one would cut the end of zones 4 and
+                // 5 to midnight and write that back.
+                if (ContratoActual == null || ContratoActual.TipoContratoId == 3)
+                {
+                    OnPropertyChanged("FechaSeleccionada");
+                }
                 OnPropertyChanged("EndDateFormat");
             }
         }

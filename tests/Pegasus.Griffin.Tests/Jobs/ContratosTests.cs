@@ -66,7 +66,7 @@ namespace Pegasus.Griffin.Tests.Jobs
                 Assert.Contains("Bono comprado correctamente.", telefono.Mostrar());
                 telefono.Hacer("answer Aceptar", "back");
                 telefono.EnPagina("MenuBonosMultientrada");
-                Assert.Contains($"Bono 24 horas |      Activación: {DateTime.Today:dd/MM/yyyy}", telefono.Mostrar());
+                Assert.Contains($"Bono 24 horas |      Activación: {DateTime.Today.ToString("d", new CultureInfo("es-ES"))}", telefono.Mostrar());
             }
             var bono = Contratos(token, 1).Single();
             Assert.Equal(101, (int)bono["Contract"]["ContractId"]);
@@ -90,7 +90,7 @@ namespace Pegasus.Griffin.Tests.Jobs
 
                 telefono.Hacer("row 11");
                 telefono.EnPagina("MiContratoDetalle");
-                Assert.Contains(DateTime.Today.AddDays(1).ToString("dd/MM/yyyy"), telefono.Mostrar());
+                Assert.Contains($"\"{DateTime.Today.AddDays(1).ToString("d", new CultureInfo("es-ES"))}\"", telefono.Mostrar());
                 telefono.Hacer("tap Válido en");
                 Assert.Contains("1. icon:f540 | Atocha", telefono.Mostrar());
                 telefono.Hacer("tap outside", "tap MostrarBtn", $"type \"Nueva fecha de activación\" {DateTime.Today:yyyy-MM-dd}", "tap EditarBtn");
